@@ -67,7 +67,7 @@ namespace GalriRo
 
             // epsota ayarlarını yükle
             epostaPort = 587;
-            epostaHost = "Smtp.yandex.com.tr";
+            epostaHost = Properties.Settings.Default.EpostaHost;
             epostaEnableSsl = true;
             epostaUseDefaultCredentials = true;
            

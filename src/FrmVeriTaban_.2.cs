@@ -17,7 +17,6 @@ using Ionic.Zip;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
 using Microsoft.Win32;
-using Microsoft.SqlServer.Management.Smo.Agent;
 namespace GalriRo
 {
     public partial class FrmVeriTabanı : Form
@@ -644,7 +643,7 @@ namespace GalriRo
             {
                 if (CloudCnn.State!=ConnectionState.Open)
                 {
-                    CloudCnn.ConnectionString = "Server = 203.0.113.10; DataBase =  DATABASE_PLACEHOLDER ; User id = USER_PLACEHOLDER ; Password = PASSWORD_PLACEHOLDER ; MultipleActiveResultSets=true";
+                    CloudCnn.ConnectionString = Properties.Settings.Default.CloudBaglanti;
 
                     CloudCnn.Open();
                 }

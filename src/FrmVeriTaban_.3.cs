@@ -14,7 +14,6 @@ using System.Threading;
 using System.Windows.Forms;
 using ionic = Ionic.Zip;
 using Microsoft.SqlServer.Management.Common;
-using Microsoft.SqlServer.Management.Smo.Wmi;
 using Microsoft.SqlServer.Management.Smo;
 using Microsoft.Win32;
 

@@ -330,7 +330,7 @@ namespace GalriRo
 
         //Restore Kısmında ReModul Tablo Yedeklerinden seçili olanları geri yükleme
         #region RALVARO ReStore Moduler
-        private void vdModulerReStore(string strModulAdi, string SourceVt, string DestVt)
+        internal void vdModulerReStore(string strModulAdi, string SourceVt, string DestVt)
         {
             SqlCommand DestTables = new SqlCommand(string.Format("Select name FROM {0}.sys.tables Where name LIKE @ModulAdi + '%' ORDER BY NAME", DestVt), RalvaroSqlCnn);
             DestTables.Parameters.AddWithValue("@ModulAdi", (object)strModulAdi ?? DBNull.Value);

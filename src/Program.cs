@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Threading;
 using System.Windows.Forms;
 using System.ServiceProcess;
@@ -13,6 +13,8 @@ namespace GalriRo
         [STAThread]
         private static void Main()
         {
+            Application.ThreadException += Application_ThreadException;
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
             // Any failure while unpacking, scanning services or running the form ends the program
             // after a message box.
             try

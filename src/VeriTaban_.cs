@@ -10,9 +10,6 @@ using System.Collections;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
 using System.Configuration.Install;
-using FileVersionInf;
-using Microsoft.SqlServer.Management.Smo.Agent;
-using Microsoft.SqlServer.Management.Smo.RegisteredServers;
 using GalriRo.Properties;
 using Ionic.Zip;
 

@@ -1,4 +1,4 @@
-namespace GalriRo.Properties {
+﻿namespace GalriRo.Properties {
     
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
@@ -10,6 +10,25 @@ namespace GalriRo.Properties {
         public static Settings Default {
             get {
                 return defaultInstance;
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.ConnectionString)]
+        [global::System.Configuration.DefaultSettingValueAttribute("Server = 203.0.113.10; DataBase =  DATABASE_PLACEHOLDER ; User id = USER_PLACEHOLDER ; Password = PASSWORD_PLACEHOLDER ; MultipleActiveResultSets=true")]
+        public string CloudBaglanti {
+            get {
+                return ((string)(this["CloudBaglanti"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("Smtp.yandex.com.tr")]
+        public string EpostaHost {
+            get {
+                return ((string)(this["EpostaHost"]));
             }
         }
     }

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace GalriRo.Tests
+{
+    /// <summary>
+    /// Runs test bodies on one Windows Forms thread and answers the program's message boxes as a
+    /// user would: Mono shows a message box as a form, so a timer finds the open one, notes its
+    /// text and answers it (the next queued answer, else Yes or OK).
+    /// </summary>
+    public static class Ui
+    {
+        public static readonly List<string> Messages = new List<string>();
+        public static readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
+        private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        private static readonly Type messageBoxForm = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic);
+
+        static Ui()
+        {
+            Thread thread = new Thread(() =>
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+                timer.Tick += (sender, e) => AnswerMessageBoxes();
+                timer.Start();
+                foreach (Action action in work.GetConsumingEnumerable())
+                    action();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        /// <summary>Runs the body on the Windows Forms thread and closes every form it left open.</summary>
+        public static void Run(Action body)
+        {
+            Exception error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                work.Add(() =>
+                {
+                    Messages.Clear();
+                    Answers.Clear();
+                    try
+                    {
+                        body();
+                    }
+                    catch (Exception e)
+                    {
+                        error = e;
+                    }
+                    foreach (Form form in new List<Form>(OpenForms()))
+                        form.Dispose();
+                    done.Set();
+                });
+                if (!done.Wait(TimeSpan.FromMinutes(3)))
+                    throw new TimeoutException("The Windows Forms thread did not finish the test.");
+            }
+            if (error != null)
+                throw new Exception(error.Message, error);
+        }
+
+        /// <summary>The main window, created and shown as Program.Main does.</summary>
+        public static FrmVeriTabanı MainForm()
+        {
+            FrmVeriTabanı form = new FrmVeriTabanı();
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        /// <summary>Pumps messages until the condition holds.</summary>
+        public static void WaitFor(Func<bool> condition, int seconds = 60)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException("Waited in vain for the program.");
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        public static void Click(object owner, string button)
+        {
+            Field<Button>(owner, button).PerformClick();
+            Application.DoEvents();
+        }
+
+        public static IEnumerable<Form> OpenForms()
+        {
+            List<Form> forms = new List<Form>();
+            foreach (Form form in Application.OpenForms)
+                forms.Add(form);
+            return forms;
+        }
+
+        private static void AnswerMessageBoxes()
+        {
+            foreach (Form form in OpenForms())
+            {
+                if (form.GetType() != messageBoxForm || !form.Visible)
+                    continue;
+                Messages.Add((string)messageBoxForm.GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
+                MessageBoxButtons buttons = (MessageBoxButtons)messageBoxForm.GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                form.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : buttons == MessageBoxButtons.YesNo ? DialogResult.Yes : DialogResult.OK;
+            }
+        }
+    }
+}
