@@ -199,7 +199,7 @@ namespace GalriRo
             catch (Exception)
             {
                 MessageBox.Show("DATA VE BACKUP Klasörlerine Erişim Yetkiniz Yok. Lütfen Yetkileri Onaylayınız...", "Yetkilendirme İşlemi", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                Process.Start(klasoryolu);
+                try { Process.Start(klasoryolu); } catch (Exception) { }
             }
         }
         #region DbBackUp

@@ -1,4 +1,4 @@
-﻿namespace GalriRo
+namespace GalriRo
 {
     /// <summary>
     /// One backup file in the RESTORE grid; the other cells are written from its header.

@@ -1,4 +1,4 @@
-﻿namespace GalriRo
+namespace GalriRo
 {
     /// <summary>
     /// The jobs of backgroundWorker1; each name prints as its string in aryIslemler.

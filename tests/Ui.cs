@@ -53,7 +53,16 @@ namespace GalriRo.Tests
                         error = e;
                     }
                     foreach (Form form in new List<Form>(OpenForms()))
+                    {
                         form.Dispose();
+                        // Mono leaves a disposed NotifyIcon's finalizer armed; run at exit, off the
+                        // main thread, it would end the process with an error.
+                        foreach (FieldInfo field in form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                        {
+                            if (field.FieldType == typeof(NotifyIcon))
+                                GC.SuppressFinalize(field.GetValue(form));
+                        }
+                    }
                     done.Set();
                 });
                 if (!done.Wait(TimeSpan.FromMinutes(3)))

@@ -1,4 +1,4 @@
-﻿namespace GalriRo.Properties {
+namespace GalriRo.Properties {
     
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]

@@ -1,4 +1,4 @@
-﻿namespace GalriRo
+namespace GalriRo
 {
     /// <summary>
     /// Stand-in for the program's string decoder. The real one hides the program's own strings

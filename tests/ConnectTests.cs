@@ -1,0 +1,58 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+namespace GalriRo.Tests
+{
+    public class ConnectTests
+    {
+        [Fact]
+        public void ConnectFillsTheFoldersEnablesTheTabsAndReadsTheLicence()
+        {
+            using (SqlStandIn server = new SqlStandIn())
+            {
+                string ralvaro = Path.Combine(server.Folder, "Ralvaro");
+                Directory.CreateDirectory(Path.Combine(ralvaro, "Tanimlar", "Set"));
+                Directory.CreateDirectory(Path.Combine(ralvaro, "Lisans"));
+                File.WriteAllText(Path.Combine(ralvaro, "Lisans", "LISANS.INF"), "[LISANS]\r\nSURUM=1\r\nLNO: 4711\r\nUNVAN=ACME YAZILIM\r\n", Encoding.GetEncoding(1254));
+                server.GeneralDefinitions(ralvaro + @"\Tanimlar\Set");
+                using (RegistryKey environment = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\Environment"))
+                    environment.SetValue("RALVARO", "001");
+                Ui.Run(() =>
+                {
+                    FrmVeriTabanı form = Ui.MainForm();
+                    server.Connect(form);
+
+                    Assert.Equal("ORKASQL VeriTabanına Başarıyla Bağlantı Sağlandı", Ui.Field<ToolStripStatusLabel>(form, "lblStat").Text);
+                    Assert.Equal(server.DataFolder, Ui.Field<TextBox>(form, "txtVeriTabaniYolu").Text);
+                    Assert.Equal(server.BackupFolder, Ui.Field<TextBox>(form, "txtBackUpFolder").Text);
+                    Assert.All(Ui.Field<TabControl>(form, "tabSecenekler").TabPages.Cast<TabPage>(), page => Assert.True(page.Enabled));
+                    Assert.Equal("Ralvaro Lisans Numarası : 4711", Ui.Field<ToolStripStatusLabel>(form, "tsRalvaroLisans").Text);
+                    Assert.Equal("Firma Ünvanı : ACME YAZILIM", Ui.Field<ToolStripStatusLabel>(form, "tsRalvaroUnvan").Text);
+                    Assert.False(Ui.Field<CheckBox>(form, "cbServisVarmi").Checked);
+                });
+                Assert.Equal(1L, server.Query("ORKAGENELTANIM", "SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'GNL_SERVISPLAN'").Rows[0][0]);
+            }
+        }
+
+        [Fact]
+        public void AWrongPasswordLeavesTheTabsDisabled()
+        {
+            using (SqlStandIn server = new SqlStandIn())
+            {
+                Ui.Run(() =>
+                {
+                    FrmVeriTabanı form = Ui.MainForm();
+                    server.Connect(form, "wrong");
+
+                    Assert.False(Ui.Field<bool>(form, "blnSqlBaglanti"));
+                    Assert.All(Ui.Field<TabControl>(form, "tabSecenekler").TabPages.Cast<TabPage>(), page => Assert.False(page.Enabled));
+                    Assert.NotEqual(server.DataFolder, Ui.Field<TextBox>(form, "txtVeriTabaniYolu").Text);
+                });
+            }
+        }
+    }
+}
