@@ -20,17 +20,6 @@ namespace GalriRo.Tests
             return server;
         }
 
-        static FrmVeriTabanı Open(SqlStandIn server, string tab)
-        {
-            FrmVeriTabanı form = Ui.MainForm();
-            server.Connect(form);
-            TabControl tabs = Ui.Field<TabControl>(form, "tabSecenekler");
-            tabs.SelectedTab = tabs.TabPages[tab];
-            Application.DoEvents();
-            Ui.Messages.Clear();
-            return form;
-        }
-
         static string[] Column(DataGridView grid, string column)
         {
             return grid.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells[column].Value)).ToArray();
@@ -43,7 +32,7 @@ namespace GalriRo.Tests
             {
                 Ui.Run(() =>
                 {
-                    FrmVeriTabanı form = Open(server, "DETACH");
+                    FrmVeriTabanı form = server.Open("DETACH");
                     DataGridView grid = Ui.Field<DataGridView>(form, "dgDetach");
                     Ui.Click(form, "btnOnlineVeriTabanlariListele");
                     Assert.Equal(new[] { "ACME ESKI ", "ACME ", "BETA " }, Column(grid, "online_unvan1"));
@@ -69,7 +58,7 @@ namespace GalriRo.Tests
             {
                 Ui.Run(() =>
                 {
-                    FrmVeriTabanı form = Open(server, "DROP");
+                    FrmVeriTabanı form = server.Open("DROP");
                     DataGridView grid = Ui.Field<DataGridView>(form, "dgDrop");
                     Ui.Click(form, "button2");
                     Ui.Click(form, "btnDrop");
@@ -92,7 +81,7 @@ namespace GalriRo.Tests
             {
                 Ui.Run(() =>
                 {
-                    FrmVeriTabanı form = Open(server, "DROP");
+                    FrmVeriTabanı form = server.Open("DROP");
                     DataGridView grid = Ui.Field<DataGridView>(form, "dgDrop");
                     Ui.Click(form, "button2");
                     Ui.Field<ToolStripMenuItem>(form, "tsTumunuSec").PerformClick();
@@ -116,7 +105,7 @@ namespace GalriRo.Tests
                     server.Query("RALVARO_0001_" + LastYear, "CREATE TABLE NOTLAR (ad nvarchar(50))");
                     Ui.Run(() =>
                     {
-                        FrmVeriTabanı form = Open(server, "TOPLUISLEM");
+                        FrmVeriTabanı form = server.Open("TOPLUISLEM");
                         Assert.Equal("Program Dizini Altında komut.Sql Dosyası Bulundu...", Ui.Field<Label>(form, "lblTopluInfo").Text);
                         DataGridView grid = Ui.Field<DataGridView>(form, "gvTopluKomut");
                         Ui.Click(form, "button1");

@@ -91,6 +91,18 @@ namespace GalriRo.Tests
             Ui.Click(form, "btnBaglan");
         }
 
+        /// <summary>The main window, connected to this server, on the given tab.</summary>
+        public FrmVeriTabanı Open(string tab)
+        {
+            FrmVeriTabanı form = Ui.MainForm();
+            Connect(form);
+            TabControl tabs = Ui.Field<TabControl>(form, "tabSecenekler");
+            tabs.SelectedTab = tabs.TabPages[tab];
+            Application.DoEvents();
+            Ui.Messages.Clear();
+            return form;
+        }
+
         public void Dispose()
         {
             SqlConnection.ClearAllPools();

@@ -8,24 +8,25 @@ using System.Windows.Forms;
 namespace GalriRo.Tests
 {
     /// <summary>
-    /// Runs test bodies on one Windows Forms thread and answers the program's message boxes as a
-    /// user would: Mono shows a message box as a form, so a timer finds the open one, notes its
-    /// text and answers it (the next queued answer, else Yes or OK).
+    /// Runs test bodies on one Windows Forms thread and answers the program's dialogs as a user
+    /// would: Mono shows a message box as a form, so a timer finds the open one (on whichever
+    /// thread showed it), notes its text and answers it on that thread (the next queued answer,
+    /// else Yes or OK); other dialogs get the action a test set for their type.
     /// </summary>
     public static class Ui
     {
         public static readonly List<string> Messages = new List<string>();
         public static readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
+        public static readonly Dictionary<Type, Action<Form>> Dialogs = new Dictionary<Type, Action<Form>>();
         private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
         private static readonly Type messageBoxForm = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic);
+        private static readonly HashSet<Form> answered = new HashSet<Form>();
+        private static readonly System.Threading.Timer answerer = new System.Threading.Timer(state => AnswerDialogs(), null, 50, 50);
 
         static Ui()
         {
             Thread thread = new Thread(() =>
             {
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-                timer.Tick += (sender, e) => AnswerMessageBoxes();
-                timer.Start();
                 foreach (Action action in work.GetConsumingEnumerable())
                     action();
             });
@@ -42,8 +43,12 @@ namespace GalriRo.Tests
             {
                 work.Add(() =>
                 {
-                    Messages.Clear();
-                    Answers.Clear();
+                    lock (answered)
+                    {
+                        Messages.Clear();
+                        Answers.Clear();
+                        Dialogs.Clear();
+                    }
                     try
                     {
                         body();
@@ -113,15 +118,36 @@ namespace GalriRo.Tests
             return forms;
         }
 
-        private static void AnswerMessageBoxes()
+        private static void AnswerDialogs()
         {
-            foreach (Form form in OpenForms())
+            lock (answered)
             {
-                if (form.GetType() != messageBoxForm || !form.Visible)
-                    continue;
-                Messages.Add((string)messageBoxForm.GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
-                MessageBoxButtons buttons = (MessageBoxButtons)messageBoxForm.GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-                form.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : buttons == MessageBoxButtons.YesNo ? DialogResult.Yes : DialogResult.OK;
+                List<Form> forms;
+                try
+                {
+                    forms = new List<Form>(OpenForms());
+                }
+                catch (InvalidOperationException)
+                {
+                    return;
+                }
+                foreach (Form form in forms)
+                {
+                    Action<Form> action;
+                    if (answered.Contains(form) || !form.Visible || !form.IsHandleCreated)
+                        continue;
+                    if (form.GetType() == messageBoxForm)
+                    {
+                        Messages.Add((string)messageBoxForm.GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
+                        MessageBoxButtons buttons = (MessageBoxButtons)messageBoxForm.GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                        DialogResult answer = Answers.Count > 0 ? Answers.Dequeue() : buttons == MessageBoxButtons.YesNo ? DialogResult.Yes : DialogResult.OK;
+                        action = box => box.DialogResult = answer;
+                    }
+                    else if (!Dialogs.TryGetValue(form.GetType(), out action))
+                        continue;
+                    answered.Add(form);
+                    form.BeginInvoke(action, form);
+                }
             }
         }
     }

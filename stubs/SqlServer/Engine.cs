@@ -16,6 +16,8 @@ namespace SqlServerStandIn
     {
         public string Name, Login, Password, DataFolder, BackupFolder;
         public readonly object CatalogLock = new object();
+        /// <summary>Counts the changes of the catalog, so that sessions reopen their database after one.</summary>
+        public int Generation;
         public string Version { get { return "Microsoft SQL Server 2019 (RTM) - 15.0.2000.5 (X64) stand-in on SQLite"; } }
         public string MasterFile { get { return Path.Combine(DataFolder, "master.mdf"); } }
 
@@ -91,6 +93,7 @@ namespace SqlServerStandIn
                 long id = Convert.ToInt64(Catalog("SELECT IFNULL(MAX(database_id), 0) + 1 FROM databases").Rows[0][0]);
                 Catalog("INSERT INTO databases VALUES (@p0, @p1, 'ONLINE', @p2)", database, id, DateTime.Now.ToString("s"));
                 Catalog("INSERT INTO master_files VALUES (@p0, 1, @p1, 0, 'ROWS', @p2, 'ONLINE'), (@p0, 2, @p3, 1, 'LOG', @p4, 'ONLINE')", id, dataLogical, dataFile, logLogical, logFile);
+                Generation++;
             }
         }
 
@@ -100,6 +103,7 @@ namespace SqlServerStandIn
             {
                 DataTable files = Files(database);
                 Catalog("DELETE FROM master_files WHERE database_id = (SELECT database_id FROM databases WHERE name = @p0); DELETE FROM databases WHERE name = @p0", database);
+                Generation++;
                 return files;
             }
         }
@@ -201,6 +205,7 @@ namespace SqlServerStandIn
         public readonly Instance Instance;
         public string Database { get; private set; }
         SqliteConnection connection;
+        int generation;
         readonly HashSet<string> attached = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         class Batch
@@ -227,6 +232,7 @@ namespace SqlServerStandIn
                 connection.Dispose();
             connection = opened;
             attached.Clear();
+            generation = Instance.Generation;
             if (reply != null && !name.Equals(Database, StringComparison.OrdinalIgnoreCase))
                 reply.EnvChange(1, name, Database ?? "");
             Database = name;
@@ -245,8 +251,8 @@ namespace SqlServerStandIn
             bool failed = false;
             try
             {
-                if (Instance.Find(Database) == null)
-                    Use("master", reply);
+                if (generation != Instance.Generation)
+                    Use(Instance.Find(Database) == null ? "master" : Database, reply);
                 List<Token> tokens = Sql.Tokenize(sql);
                 for (int i = 0; i < tokens.Count;)
                     i = Statement(tokens, i, batch, true);
