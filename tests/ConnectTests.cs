@@ -39,6 +39,30 @@ namespace GalriRo.Tests
         }
 
         [Fact]
+        public void ConnectShowsThisMachinesSystemInfo()
+        {
+            string processor = File.ReadLines("/proc/cpuinfo").First(line => line.StartsWith("model name")).Split(new[] { ':' }, 2)[1].Trim();
+            long memory = long.Parse(File.ReadLines("/proc/meminfo").First(line => line.StartsWith("MemTotal:")).Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries)[1]) * 1024;
+            using (SqlStandIn server = new SqlStandIn())
+            {
+                Ui.Run(() =>
+                {
+                    FrmVeriTabanı form = Ui.MainForm();
+                    server.Connect(form);
+
+                    Assert.NotEqual("Sistem Özellikleri Tespit Edilemedi", Ui.Field<ToolStripStatusLabel>(form, "lblSistemInfo").Text);
+                    Assert.Equal(System.Environment.ProcessorCount + " Çekirdek", Ui.Field<Label>(form, "TxtİslemciSayisi").Text);
+                    Assert.Equal(processor, Ui.Field<Label>(form, "txtProcName").Text);
+                    Assert.Equal(System.Math.Ceiling(memory / 1073741824.0) + " GB", Ui.Field<Label>(form, "txtRam").Text);
+                    Assert.Equal(System.Environment.MachineName, Ui.Field<Label>(form, "txtComputerName").Text);
+                    Assert.Equal(System.Environment.UserName, Ui.Field<Label>(form, "txtUserName").Text);
+                    Assert.Equal(System.Environment.OSVersion.VersionString, Ui.Field<Label>(form, "txtWindowsVersion").Text);
+                    Assert.Equal("Microsoft SQL Server 2019 (RTM) - 15.0.2", Ui.Field<Label>(form, "txtSqlVersion").Text);
+                });
+            }
+        }
+
+        [Fact]
         public void AWrongPasswordLeavesTheTabsDisabled()
         {
             using (SqlStandIn server = new SqlStandIn())
