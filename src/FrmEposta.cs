@@ -69,7 +69,7 @@ namespace GalriRo
             epostaPort = 587;
             epostaHost = Properties.Settings.Default.EpostaHost;
             epostaEnableSsl = true;
-            epostaUseDefaultCredentials = true;
+            epostaUseDefaultCredentials = false;
            
             epostaUserName = "websend@company.example";
             epostaPassword = Kripto.Decrypt("<ENCRYPTED_SMTP_PASSWORD>", Resources.sss);

@@ -25,8 +25,9 @@ namespace GalriRo.Tests
             Folder = Path.Combine(Path.GetTempPath(), "galriro-" + Guid.NewGuid().ToString("N"));
             DataFolder = Path.Combine(Folder, "data");
             BackupFolder = Path.Combine(Folder, "backup");
-            string exe = Path.Combine(Path.GetDirectoryName(typeof(SqlStandIn).Assembly.Location), "SqlServer.exe");
-            process = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port 0 --data \"{1}\" --backup \"{2}\" --login {3} --password {4} --name STANDIN", exe, DataFolder, BackupFolder, Login, Password))
+            string folder = Path.GetDirectoryName(typeof(SqlStandIn).Assembly.Location);
+            process = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port 0 --data \"{1}\" --backup \"{2}\" --login {3} --password {4} --name STANDIN --init \"{5}\"",
+                Path.Combine(folder, "SqlServer.exe"), DataFolder, BackupFolder, Login, Password, Path.Combine(folder, "cloud.sql")))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
@@ -34,7 +35,7 @@ namespace GalriRo.Tests
             string line = process.StandardOutput.ReadLine();
             Port = int.Parse(line.Substring(line.LastIndexOf(',') + 1));
             ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(FrmVeriTabanı).Assembly.GetType("GalriRo.Properties.Settings").GetProperty("Default").GetValue(null);
-            settings["CloudBaglanti"] = ConnectionString("master");
+            settings["CloudBaglanti"] = ConnectionString("BULUT");
         }
 
         public string Server { get { return "127.0.0.1," + Port; } }
@@ -67,7 +68,7 @@ namespace GalriRo.Tests
         /// <summary>Names of the online databases, as sys.databases lists them.</summary>
         public string Databases()
         {
-            return string.Join(",", Query("master", "SELECT name FROM sys.databases WHERE name <> 'master' ORDER BY name").Rows.Cast<DataRow>().Select(r => r[0]));
+            return string.Join(",", Query("master", "SELECT name FROM sys.databases WHERE name NOT IN ('master', 'BULUT') ORDER BY name").Rows.Cast<DataRow>().Select(r => r[0]));
         }
 
         /// <summary>ORKAGENELTANIM with the company list and the terminal whose folder leads to the licence.</summary>

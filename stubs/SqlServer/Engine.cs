@@ -21,7 +21,8 @@ namespace SqlServerStandIn
         public string Version { get { return "Microsoft SQL Server 2019 (RTM) - 15.0.2000.5 (X64) stand-in on SQLite"; } }
         public string MasterFile { get { return Path.Combine(DataFolder, "master.mdf"); } }
 
-        public void Start()
+        /// <summary>Makes the folders and the catalog; true when the catalog is new.</summary>
+        public bool Start()
         {
             Directory.CreateDirectory(DataFolder);
             Directory.CreateDirectory(BackupFolder);
@@ -30,11 +31,12 @@ namespace SqlServerStandIn
             SqliteFunction.RegisterFunction(typeof(ServerProperty));
             ServerProperty.Instance = this;
             if (File.Exists(MasterFile))
-                return;
+                return false;
             Catalog("CREATE TABLE databases (name TEXT COLLATE NOCASE PRIMARY KEY, database_id INTEGER, state_desc TEXT, create_date TEXT);"
                 + "CREATE TABLE master_files (database_id INTEGER, file_id INTEGER, name TEXT, type INTEGER, type_desc TEXT, physical_name TEXT, state_desc TEXT);");
             WriteInfo(MasterFile, "master", "master", "mastlog");
             Register("master", "master", MasterFile, "mastlog", Path.Combine(DataFolder, "mastlog.ldf"));
+            return true;
         }
 
         public static SqliteConnection Open(string file)

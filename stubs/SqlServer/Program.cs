@@ -3,15 +3,18 @@
 // runs on these machines. While it runs it is the Windows service MSSQLSERVER in the service
 // stand-in's registry layout, as SQL Server's setup would register it.
 //
-//   mono SqlServer.exe --port 1433 --data DIR --backup DIR --login sa --password PASSWORD [--name NAME]
+//   mono SqlServer.exe --port 1433 --data DIR --backup DIR --login sa --password PASSWORD [--name NAME] [--init FILE]
 //
-// --port 0 takes a free port; the first line written says which.
+// --port 0 takes a free port; the first line written says which. --init runs the T-SQL batches of
+// FILE (separated by GO lines) when the data folder is new.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Microsoft.Win32;
 
@@ -23,7 +26,7 @@ namespace SqlServerStandIn
         {
             Dictionary<string, string> options = new Dictionary<string, string>
             {
-                { "--port", "1433" }, { "--data", "data" }, { "--backup", "backup" }, { "--login", "sa" }, { "--password", "" }, { "--name", Environment.MachineName }
+                { "--port", "1433" }, { "--data", "data" }, { "--backup", "backup" }, { "--login", "sa" }, { "--password", "" }, { "--name", Environment.MachineName }, { "--init", null }
             };
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
@@ -42,7 +45,13 @@ namespace SqlServerStandIn
                 DataFolder = System.IO.Path.GetFullPath(options["--data"]),
                 BackupFolder = System.IO.Path.GetFullPath(options["--backup"])
             };
-            instance.Start();
+            if (instance.Start() && options["--init"] != null)
+            {
+                Session session = new Session(instance);
+                session.Use("master", null);
+                foreach (string batch in Regex.Split(File.ReadAllText(options["--init"]), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                    session.ExecuteBatch(batch, new Dictionary<string, object>(), new TokenWriter(), false);
+            }
             TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(options["--port"]));
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
