@@ -1,8 +1,6 @@
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using Xunit;
 
 namespace GalriRo.Tests
@@ -14,13 +12,7 @@ namespace GalriRo.Tests
         {
             using (SqlStandIn server = new SqlStandIn())
             {
-                string ralvaro = Path.Combine(server.Folder, "Ralvaro");
-                Directory.CreateDirectory(Path.Combine(ralvaro, "Tanimlar", "Set"));
-                Directory.CreateDirectory(Path.Combine(ralvaro, "Lisans"));
-                File.WriteAllText(Path.Combine(ralvaro, "Lisans", "LISANS.INF"), "[LISANS]\r\nSURUM=1\r\nLNO: 4711\r\nUNVAN=ACME YAZILIM\r\n", Encoding.GetEncoding(1254));
-                server.GeneralDefinitions(ralvaro + @"\Tanimlar\Set");
-                using (RegistryKey environment = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\Environment"))
-                    environment.SetValue("RALVARO", "001");
+                server.Licence();
                 Ui.Run(() =>
                 {
                     FrmVeriTabanı form = Ui.MainForm();

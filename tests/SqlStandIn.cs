@@ -82,6 +82,19 @@ namespace GalriRo.Tests
                 Execute("INSERT INTO ORKAGENELTANIM.dbo.GNL_FIRMATANIM VALUES (@p0, @p1, '', '', 0, 0)", companies[i], companies[i + 1]);
         }
 
+        /// <summary>GeneralDefinitions whose terminal 001 leads to a licence folder with LISANS.INF
+        /// (licence 4711, ACME YAZILIM), and the set number 001 in the registry.</summary>
+        public void Licence(params string[] companies)
+        {
+            string ralvaro = Path.Combine(Folder, "Ralvaro");
+            Directory.CreateDirectory(Path.Combine(ralvaro, "Tanimlar", "Set"));
+            Directory.CreateDirectory(Path.Combine(ralvaro, "Lisans"));
+            File.WriteAllText(Path.Combine(ralvaro, "Lisans", "LISANS.INF"), "[LISANS]\r\nSURUM=1\r\nLNO: 4711\r\nUNVAN=ACME YAZILIM\r\n", System.Text.Encoding.GetEncoding(1254));
+            GeneralDefinitions(ralvaro + @"\Tanimlar\Set", companies);
+            using (Microsoft.Win32.RegistryKey environment = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\Environment"))
+                environment.SetValue("RALVARO", "001");
+        }
+
         /// <summary>Connects the main window to this server as a user would: the connection box, then Bağlan.</summary>
         public void Connect(FrmVeriTabanı form, string password = Password)
         {

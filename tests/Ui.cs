@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -57,7 +58,15 @@ namespace GalriRo.Tests
                     {
                         error = e;
                     }
-                    foreach (Form form in new List<Form>(OpenForms()))
+                    List<Form> forms = new List<Form>(OpenForms());
+                    lock (answered)
+                    {
+                        forms.AddRange(answered.Where(form => !forms.Contains(form)));
+                        answered.Clear();
+                    }
+                    // Dialogs closed after ShowDialog are not disposed by closing: disposed here, they
+                    // do not reach their finalizers at exit, which Mono cannot run then.
+                    foreach (Form form in forms)
                     {
                         form.Dispose();
                         // Mono leaves a disposed NotifyIcon's finalizer armed; run at exit, off the
