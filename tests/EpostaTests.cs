@@ -33,6 +33,7 @@ namespace GalriRo.Tests
                     Ui.Dialogs[typeof(FrmEposta)] = dialog =>
                     {
                         attached = ((FrmEposta)dialog).lblAttachFile.Text;
+                        Ui.Watch(Ui.Field<System.ComponentModel.BackgroundWorker>(dialog, "backgroundWorker1"));
                         Ui.Field<TextBox>(dialog, "txtEposta").Text = "alici@example.com";
                         Ui.Field<TextBox>(dialog, "txtGonderen").Text = "Muhasebe";
                         Ui.Field<TextBox>(dialog, "txtKonu").Text = "Haftalik yedek";

@@ -20,13 +20,13 @@ namespace GalriRo.Tests
             DragEventArgs e = new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
             typeof(Control).GetMethod("OnDragEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { e });
             typeof(Control).GetMethod("OnDragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { e });
-            Application.DoEvents();
+            Ui.Pump();
         }
 
         static void WaitForWorker(FrmVeriTabanı form)
         {
             Ui.WaitFor(() => !Ui.Field<BackgroundWorker>(form, "backgroundWorker1").IsBusy);
-            Application.DoEvents();
+            Ui.Pump();
         }
 
         static void Stock(SqlStandIn server, string database, string item)

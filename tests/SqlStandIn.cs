@@ -112,7 +112,7 @@ namespace GalriRo.Tests
             Connect(form);
             TabControl tabs = Ui.Field<TabControl>(form, "tabSecenekler");
             tabs.SelectedTab = tabs.TabPages[tab];
-            Application.DoEvents();
+            Ui.Pump();
             Ui.Messages.Clear();
             return form;
         }

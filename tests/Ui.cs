@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -24,9 +25,11 @@ namespace GalriRo.Tests
         private static readonly HashSet<Form> answered = new HashSet<Form>();
         private static readonly System.Threading.Timer answerer = new System.Threading.Timer(state => AnswerDialogs(), null, 50, 50);
 
+        private static readonly Thread thread;
+
         static Ui()
         {
-            Thread thread = new Thread(() =>
+            thread = new Thread(() =>
             {
                 foreach (Action action in work.GetConsumingEnumerable())
                     action();
@@ -77,6 +80,7 @@ namespace GalriRo.Tests
                                 GC.SuppressFinalize(field.GetValue(form));
                         }
                     }
+                    watched.Clear();
                     done.Set();
                 });
                 if (!done.Wait(TimeSpan.FromMinutes(3)))
@@ -90,6 +94,7 @@ namespace GalriRo.Tests
         public static FrmVeriTabanı MainForm()
         {
             FrmVeriTabanı form = new FrmVeriTabanı();
+            Watch(Field<BackgroundWorker>(form, "backgroundWorker1"));
             form.Show();
             Application.DoEvents();
             return form;
@@ -103,9 +108,48 @@ namespace GalriRo.Tests
             {
                 if (DateTime.Now > end)
                     throw new TimeoutException("Waited in vain for the program.");
-                Application.DoEvents();
+                Pump();
                 Thread.Sleep(20);
             }
+        }
+
+        private static readonly List<BackgroundWorker> watched = new List<BackgroundWorker>();
+        private static readonly HashSet<BackgroundWorker> finished = new HashSet<BackgroundWorker>();
+        private static int skipped;
+
+        /// <summary>
+        /// Follows one of the program's background workers. Its DoWork changes controls and opens
+        /// dialogs from its own thread, and Mono cannot draw on two threads at once, so this thread
+        /// draws nothing while a followed worker's DoWork runs (for at most five seconds: a DoWork
+        /// that throws never reaches it). A handler after the program's own one tells when DoWork
+        /// has returned.
+        /// </summary>
+        public static void Watch(BackgroundWorker worker)
+        {
+            worker.DoWork += (sender, e) =>
+            {
+                lock (finished)
+                    finished.Add(worker);
+            };
+            watched.Add(worker);
+        }
+
+        /// <summary>Pumps this thread's messages, unless a followed worker's DoWork runs.</summary>
+        public static void Pump()
+        {
+            bool running;
+            lock (finished)
+            {
+                finished.RemoveWhere(worker => !worker.IsBusy);
+                running = watched.Any(worker => worker.IsBusy && !finished.Contains(worker));
+            }
+            if (running && skipped++ < 250)
+            {
+                Thread.Sleep(20);
+                return;
+            }
+            skipped = 0;
+            Application.DoEvents();
         }
 
         public static T Field<T>(object owner, string name)
@@ -116,7 +160,10 @@ namespace GalriRo.Tests
         public static void Click(object owner, string button)
         {
             Field<Button>(owner, button).PerformClick();
-            Application.DoEvents();
+            if (Thread.CurrentThread == thread)
+                Pump();
+            else
+                Application.DoEvents();
         }
 
         public static IEnumerable<Form> OpenForms()
