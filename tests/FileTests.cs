@@ -158,6 +158,33 @@ namespace GalriRo.Tests
         }
 
         [Fact]
+        public void BackupSetsAppendWithNoinitAndARestoreOverAnExistingDatabaseNeedsReplace()
+        {
+            using (SqlStandIn server = new SqlStandIn())
+            {
+                string bak = Path.Combine(server.BackupFolder, "plan.BAK");
+                Stock(server, First, "vida");
+                server.Execute("BACKUP DATABASE [" + First + "] TO DISK = @p0 WITH NOFORMAT, NOINIT, NAME = N'ilk', SKIP, STATS = 10", bak);
+                server.Query(First, "UPDATE STOK SET ad = 'somun'");
+                server.Execute("BACKUP DATABASE [" + First + "] TO DISK = @p0 WITH NOFORMAT, NOINIT, NAME = N'ikinci', SKIP, STATS = 10", bak);
+
+                Microsoft.SqlServer.Management.Smo.Restore restore = new Microsoft.SqlServer.Management.Smo.Restore();
+                restore.Devices.Add(new Microsoft.SqlServer.Management.Smo.BackupDeviceItem(bak, Microsoft.SqlServer.Management.Smo.DeviceType.File));
+                Microsoft.SqlServer.Management.Smo.Server smo = new Microsoft.SqlServer.Management.Smo.Server(new Microsoft.SqlServer.Management.Common.ServerConnection(server.Server, SqlStandIn.Login, SqlStandIn.Password));
+                System.Data.DataTable header = restore.ReadBackupHeader(smo);
+                Assert.Equal(new object[] { "ilk", "ikinci" }, header.Rows.Cast<System.Data.DataRow>().Select(r => r[0]));
+                Assert.Equal(new object[] { 1L, 2L }, header.Rows.Cast<System.Data.DataRow>().Select(r => r[5]));
+
+                Exception refused = Assert.ThrowsAny<Exception>(() => server.Execute("RESTORE DATABASE [" + First + "] FROM DISK = @p0 WITH FILE = 1", bak));
+                Assert.Contains("WITH REPLACE", refused.Message);
+                server.Execute("RESTORE DATABASE [" + First + "] FROM DISK = @p0 WITH FILE = 1, REPLACE", bak);
+                Assert.Equal("vida", Item(server, First));
+                server.Execute("RESTORE DATABASE [" + First + "] FROM DISK = @p0 WITH FILE = 2, REPLACE", bak);
+                Assert.Equal("somun", Item(server, First));
+            }
+        }
+
+        [Fact]
         public void ADroppedBakIsRestoredUnderItsOriginalNamesOrModularlyAndTwoAreRefused()
         {
             using (SqlStandIn server = new SqlStandIn())
