@@ -308,8 +308,8 @@ namespace SqlServerStandIn
 
         void RunProcedure(string procedure, List<KeyValuePair<string, object>> parameters, TokenWriter reply)
         {
-            DataTable found = Query("SELECT parameters, body FROM __procedures WHERE name = @name COLLATE NOCASE", new Dictionary<string, object> { { "@name", procedure } }, null);
-            if (found == null || found.Rows.Count == 0)
+            DataTable found = Procedures("SELECT parameters, body FROM __procedures WHERE name = @name COLLATE NOCASE", procedure);
+            if (found.Rows.Count == 0)
                 throw new SqlError(2812, "Could not find stored procedure '" + procedure + "'.");
             string[] declared = ((string)found.Rows[0][0]).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             Dictionary<string, object> variables = declared.ToDictionary(p => p, p => (object)DBNull.Value, StringComparer.OrdinalIgnoreCase);
@@ -502,6 +502,15 @@ namespace SqlServerStandIn
                 RunProcedure(procedure, arguments, batch.Reply);
         }
 
+        const string ProceduresTable = "CREATE TABLE IF NOT EXISTS __procedures (name TEXT PRIMARY KEY COLLATE NOCASE, parameters TEXT, body TEXT)";
+
+        /// <summary>Runs sql on the current database's table of procedures, made when missing.</summary>
+        DataTable Procedures(string sql, string name)
+        {
+            Execute(connection, ProceduresTable);
+            return Query(sql, new Dictionary<string, object> { { "@name", name } }, new string[0]);
+        }
+
         void CreateProcedure(List<Token> tokens, int i, Batch batch)
         {
             string name = tokens[i].Value;
@@ -516,7 +525,7 @@ namespace SqlServerStandIn
                 if (tokens[i].Kind == TokenKind.Variable && depth <= 1)
                     parameters.Add(tokens[i].Value);
             }
-            Execute(connection, "CREATE TABLE IF NOT EXISTS __procedures (name TEXT PRIMARY KEY COLLATE NOCASE, parameters TEXT, body TEXT)");
+            Execute(connection, ProceduresTable);
             using (SqliteCommand command = new SqliteCommand("INSERT INTO __procedures VALUES (@name, @parameters, @body)", connection))
             {
                 command.Parameters.AddWithValue("@name", name);
@@ -571,7 +580,7 @@ namespace SqlServerStandIn
             {
             }
             else if (first == "DROP" && (second == "PROCEDURE" || second == "PROC"))
-                Query("DELETE FROM __procedures WHERE name = @name COLLATE NOCASE", new Dictionary<string, object> { { "@name", tokens.Last().Value } }, null);
+                Procedures("DELETE FROM __procedures WHERE name = @name COLLATE NOCASE", tokens.Last().Value);
             else if (first == "BACKUP" || first == "RESTORE" || first == "DBCC")
             {
                 Files.Run(this, tokens, batch.Reply, batch.Variables, batch.DoneToken);
@@ -710,7 +719,7 @@ namespace SqlServerStandIn
 
         DataTable Query(string sql, IDictionary<string, object> variables, IEnumerable<string> databases)
         {
-            using (SqliteCommand command = Command(sql, variables, databases ?? new string[0]))
+            using (SqliteCommand command = Command(sql, variables, databases))
             {
                 try
                 {
@@ -731,8 +740,6 @@ namespace SqlServerStandIn
                 }
                 catch (SqliteException e)
                 {
-                    if (databases == null)
-                        return null;
                     throw Error(e);
                 }
             }
