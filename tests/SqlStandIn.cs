@@ -11,7 +11,7 @@ namespace GalriRo.Tests
 {
     /// <summary>
     /// The SQL Server stand-in (stubs/SqlServer) on a free port with its own folders, for one test.
-    /// The program's cloud connection is pointed at it too.
+    /// The program's cloud connection, as the tests' App.config sets it, is pointed at its port.
     /// </summary>
     public sealed class SqlStandIn : IDisposable
     {
@@ -35,7 +35,7 @@ namespace GalriRo.Tests
             string line = process.StandardOutput.ReadLine();
             Port = int.Parse(line.Substring(line.LastIndexOf(',') + 1));
             ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(FrmVeriTabanı).Assembly.GetType("GalriRo.Properties.Settings").GetProperty("Default").GetValue(null);
-            settings["CloudBaglanti"] = ConnectionString("BULUT");
+            settings["CloudBaglanti"] = new SqlConnectionStringBuilder((string)settings["CloudBaglanti"]) { DataSource = Server }.ConnectionString;
         }
 
         public string Server { get { return "127.0.0.1," + Port; } }

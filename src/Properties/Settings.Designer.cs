@@ -15,7 +15,6 @@ namespace GalriRo.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.ConnectionString)]
         [global::System.Configuration.DefaultSettingValueAttribute("Server = 203.0.113.10; DataBase =  DATABASE_PLACEHOLDER ; User id = USER_PLACEHOLDER ; Password = PASSWORD_PLACEHOLDER ; MultipleActiveResultSets=true")]
         public string CloudBaglanti {
             get {
