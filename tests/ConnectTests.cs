@@ -33,7 +33,7 @@ namespace GalriRo.Tests
         [Fact]
         public void ConnectShowsThisMachinesSystemInfo()
         {
-            string processor = File.ReadLines("/proc/cpuinfo").First(line => line.StartsWith("model name")).Split(new[] { ':' }, 2)[1].Trim();
+            string processor = (string)Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"HARDWARE\DESCRIPTION\System\CentralProcessor\0").GetValue("ProcessorNameString");
             long memory = long.Parse(File.ReadLines("/proc/meminfo").First(line => line.StartsWith("MemTotal:")).Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries)[1]) * 1024;
             using (SqlStandIn server = new SqlStandIn())
             {
