@@ -127,44 +127,46 @@ namespace GalriRo
             SendOk = false;
             try
             {
-                SmtpClient mySmtpClient = new SmtpClient();
+                using (SmtpClient mySmtpClient = new SmtpClient())
+                {
+                    mySmtpClient.Port = epostaPort;
 
-                mySmtpClient.Port = epostaPort;
+                    mySmtpClient.Host = epostaHost;
+                    //Secure Socket Layer Olsun mu True -False
+                    mySmtpClient.EnableSsl = epostaEnableSsl;
 
-                mySmtpClient.Host = epostaHost;
-                //Secure Socket Layer Olsun mu True -False
-                mySmtpClient.EnableSsl = epostaEnableSsl;
+                    //Windows Network Credentials
+                    // Windows Oturum Açıldığında depolanan şifre kullanılsın mı ? 
+                    mySmtpClient.UseDefaultCredentials = epostaUseDefaultCredentials;
 
-                //Windows Network Credentials
-                // Windows Oturum Açıldığında depolanan şifre kullanılsın mı ? 
-                mySmtpClient.UseDefaultCredentials = epostaUseDefaultCredentials;
-
-                // Milliseconds: 300000 is five minutes, leaving room to upload a large attachment.
-                mySmtpClient.Timeout = 300000;
+                    // Milliseconds: 300000 is five minutes, leaving room to upload a large attachment.
+                    mySmtpClient.Timeout = 300000;
 
 
-                // Assigned after UseDefaultCredentials, so these explicit credentials replace
-                // whatever that flag put in place; swapping the two lines changes which login is
-                // sent.
-                mySmtpClient.Credentials = new System.Net.NetworkCredential(epostaUserName, epostaPassword);
+                    // Assigned after UseDefaultCredentials, so these explicit credentials replace
+                    // whatever that flag put in place; swapping the two lines changes which login is
+                    // sent.
+                    mySmtpClient.Credentials = new System.Net.NetworkCredential(epostaUserName, epostaPassword);
 
-                MailMessage mymsg = new MailMessage();
+                    using (MailMessage mymsg = new MailMessage())
+                    {
+                        // The sender address is always the service account; the typed name becomes only
+                        // the display name.
+                        mymsg.From = new MailAddress(epostaUserName, txtGonderen.Text + "");
 
-                // The sender address is always the service account; the typed name becomes only
-                // the display name.
-                mymsg.From = new MailAddress(epostaUserName, txtGonderen.Text + "");
+                        mymsg.To.Add(txtEposta.Text);
 
-                mymsg.To.Add(txtEposta.Text);
+                        mymsg.Attachments.Add(new Attachment(strMailAttachFile));
 
-                mymsg.Attachments.Add(new Attachment(strMailAttachFile));
+                        mymsg.Subject = txtKonu.Text;
 
-                mymsg.Subject = txtKonu.Text;
+                        mymsg.IsBodyHtml = false;
 
-                mymsg.IsBodyHtml = false;
+                        mymsg.Body = txtIleti.Text;
 
-                mymsg.Body = txtIleti.Text;
-
-                mySmtpClient.Send(mymsg);
+                        mySmtpClient.Send(mymsg);
+                    }
+                }
 
                 // Set only after Send returns, so any exception above leaves SendOk false.
                 SendOk = true;
@@ -172,13 +174,20 @@ namespace GalriRo
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Eposta Gönderimi Hatalı : " + ex.Message);
+                Invoke((MethodInvoker)delegate
+                {
+                    MessageBox.Show("Eposta Gönderimi Hatalı : " + ex.Message);
+                    pbMail.Visible = false;
+                });
             }
 
             if (SendOk)
             {
-                MessageBox.Show("Eposta Gönderim İşlemi Başarılı... ", "Eposta Gönderme İşlemleri", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                pbMail.Visible = false;
+                Invoke((MethodInvoker)delegate
+                {
+                    MessageBox.Show("Eposta Gönderim İşlemi Başarılı... ", "Eposta Gönderme İşlemleri", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    pbMail.Visible = false;
+                });
             }
         }
 

@@ -38,8 +38,14 @@ namespace GalriRo
                     System.IO.StreamReader myFile = new System.IO.StreamReader(
                         strProgramPath + "\\VERSION.INI", System.Text.Encoding.GetEncoding(1254));
                     int dosyaversion = 0;
-                    dosyaversion = Convert.ToInt32(myFile.ReadLine());
-                    myFile.Close();
+                    try
+                    {
+                        dosyaversion = Convert.ToInt32(myFile.ReadLine());
+                    }
+                    finally
+                    {
+                        myFile.Close();
+                    }
                     File.Delete(strProgramPath + "\\VERSION.INI");
                     if (versionnumarası < dosyaversion)
                     {
@@ -67,8 +73,15 @@ namespace GalriRo
                 }
                 
             }
-            catch (Exception)
+            catch (Exception hata)
             {
+                // A failed download leaves the running program renamed: it is put back and the
+                // user is told.
+                if (!File.Exists(this.strProgramPath + "\\GALRIRO.EXE") && File.Exists(this.strProgramPath + "\\GALRIRO-SIL.EXE"))
+                {
+                    File.Move(this.strProgramPath + "\\GALRIRO-SIL.EXE", this.strProgramPath + "\\GALRIRO.EXE");
+                    MessageBox.Show(hata.Message);
+                }
                 return;
             }
         }
@@ -88,8 +101,11 @@ namespace GalriRo
                 this.RalvaroSqlCnn.FireInfoMessageEventOnUserErrors = true;
                 this.RalvaroSqlCnn.InfoMessage += new SqlInfoMessageEventHandler(OnInfoMessage);
                 SqlCommand Command = new SqlCommand();
-                this.pbRestore.Value++;
-                Application.DoEvents();
+                this.Invoke((MethodInvoker)delegate
+                {
+                    this.pbRestore.Value++;
+                    Application.DoEvents();
+                });
 
                 Command.CommandText = string.Format("RESTORE DATABASE [{5}] FROM  DISK = N'{1}' WITH  FILE = 1, \n MOVE N'{3}' TO N'{2}\\{0}.mdf', \n MOVE N'{4}' TO N'{2}\\{0}_log.LDF',  NOUNLOAD, REPLACE,  STATS = 5   \n", SqlMetniKoru(DatabaseName), SqlMetniKoru(filePath), SqlMetniKoru(this.txtVeriTabaniYolu.Text), SqlMetniKoru(OzgunDosya), SqlMetniKoru(OzgunLogDosya), SqlAdiKoru(DatabaseName));
                 Command.CommandTimeout = 10000;
@@ -100,9 +116,11 @@ namespace GalriRo
             }
             catch (Exception hata)
             {
-                MessageBox.Show(hata.Message);
+                this.Invoke((MethodInvoker)delegate { MessageBox.Show(hata.Message); });
                
             }
+            this.RalvaroSqlCnn.InfoMessage -= new SqlInfoMessageEventHandler(OnInfoMessage);
+            this.RalvaroSqlCnn.FireInfoMessageEventOnUserErrors = false;
             
         }
          public void RestoreDatabase(string DatabaseName, string filePath,string OzgunDosya,string OzgunLogDosya)
@@ -125,6 +143,8 @@ namespace GalriRo
                 MessageBox.Show(hata.Message);
 
             }
+            this.RalvaroSqlCnn.InfoMessage -= new SqlInfoMessageEventHandler(OnInfoMessage2);
+            this.RalvaroSqlCnn.FireInfoMessageEventOnUserErrors = false;
 
         }
      #endregion
@@ -218,16 +238,19 @@ namespace GalriRo
             }
             catch (Exception mesaj)
             {
-                this.dgBackUp.Rows[satirno].Cells["bkMesaj"].Value = mesaj.Message;
+                this.Invoke((MethodInvoker)delegate { this.dgBackUp.Rows[satirno].Cells["bkMesaj"].Value = mesaj.Message; });
                 blHata = true;
             }
             if (blHata==false)
             {
-                this.dgBackUp.Rows[satirno].Cells["bkMesaj"].Value = dbname + "  Veritabanı Başarıyla Yedeklendi...";
-                if (eposta==false)
+                this.Invoke((MethodInvoker)delegate
                 {
-                    this.pbBackUp.Value++;
-                }
+                    this.dgBackUp.Rows[satirno].Cells["bkMesaj"].Value = dbname + "  Veritabanı Başarıyla Yedeklendi...";
+                    if (eposta==false)
+                    {
+                        this.pbBackUp.Value++;
+                    }
+                });
                 
             }
         }
@@ -269,6 +292,7 @@ namespace GalriRo
         {
             try
             {
+                blDragDropRestoreBasarili = true;
                 Restore restore = new Restore();
                 BackupDeviceItem backupDeviceIt = new BackupDeviceItem(BackUpFile, DeviceType.File);
                 restore.Devices.Add(backupDeviceIt);
@@ -321,12 +345,20 @@ namespace GalriRo
                 MessageBox.Show(hata.Message);
               
             }
+            this.RalvaroSqlCnn.InfoMessage -= new SqlInfoMessageEventHandler(OnInfoMessage);
+            this.RalvaroSqlCnn.FireInfoMessageEventOnUserErrors = false;
             
         }
         #endregion
         #region OnInfoMessage
         void OnInfoMessage(object sender, SqlInfoMessageEventArgs e)
         {
+            // A restore in the background worker raises this on the worker's thread.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new SqlInfoMessageEventHandler(OnInfoMessage), sender, e);
+                return;
+            }
             foreach (SqlError err in e.Errors)
             {
                 if (err.Class > 10)
@@ -632,6 +664,7 @@ namespace GalriRo
                 ServiceInstaller.UseNewContext = true;
                 ServiceInstaller.Uninstall(null);
                 blnServisKaldirmaTamam = true;
+                blnServisVarmi = false;
             }
             
         }

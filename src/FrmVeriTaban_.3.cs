@@ -40,10 +40,8 @@ namespace GalriRo
                     strRalvaroSqlKullaniciAdi = txtRalvaroSqlKullaniciAdi.Text;
                     strRalvaroSqlSifre = txtRalvaroSqlSifre.Text;
 
-                    // MultipleActiveResultSets must stay on: the readers opened in this handler
-                    // are not closed before the next command runs on the same connection. Without
-                    // MARS, the second ExecuteReader would throw because the first reader is still
-                    // open.
+                    // MultipleActiveResultSets is on, so a reader still open on this connection
+                    // does not make the next ExecuteReader on it throw.
                     RalvaroSqlCnn.ConnectionString = new SqlConnectionStringBuilder
                     {
                         DataSource = strRalvaroSqlSunucuAdi,
@@ -77,6 +75,7 @@ namespace GalriRo
                     {
                         txtVeriTabaniYolu.Text = reader[0].ToString();
                     }
+                    reader.Close();
 
 
 
@@ -92,6 +91,7 @@ namespace GalriRo
 
                         strSqlDefaultBackupDir = reader[0].ToString();
                     }
+                    reader.Close();
                 }
                 catch (Exception)
                 {
@@ -111,11 +111,8 @@ namespace GalriRo
             }
             finally
             {
-                // blnSqlBaglanti is only ever set to true here, never back to false.
-                if (RalvaroSqlCnn.State == ConnectionState.Open)
-                {
-                    blnSqlBaglanti = true;
-                }
+                // A failed reconnect sets it back to false.
+                blnSqlBaglanti = RalvaroSqlCnn.State == ConnectionState.Open;
             }
 
 
@@ -264,6 +261,7 @@ namespace GalriRo
                     {
                         FiziksekDosyaYolu = readerSet.GetString(0);
                     }
+                    readerSet.Close();
 
 
                     if (Directory.Exists(FiziksekDosyaYolu))
@@ -427,9 +425,9 @@ namespace GalriRo
 
                 if (logblnCntrl == true)
                 {
-                    // The keyword is matched against the upper-cased file name, so only upper-case
-                    // keyword text can match. An empty keyword matches every file.
-                    if (!(XFile.IndexOf(txtAnahtarKelime.Text) == -1))
+                    // The upper-cased keyword is matched against the upper-cased file name. An empty
+                    // keyword matches every file.
+                    if (!(XFile.IndexOf(txtAnahtarKelime.Text.ToUpper()) == -1))
                     {
                         if (!(XFile.IndexOf(".LDF") == -1))
                         {
@@ -668,14 +666,16 @@ namespace GalriRo
                                     dgDataBaseList.Rows[i].Cells["clsStrrDosyaPath"].Value.ToString(),
                                     dgDataBaseList.Rows[i].Cells["ClsStrLogPath"].Value.ToString(), dgDataBaseList.Rows[i].Cells["ClsStrDbName"].Value.ToString(),
                                     (bool)dgDataBaseList.Rows[i].Cells["LogVarmi"].Value, SqlServerCNN, SqlServer, i);
+                                    sb.AppendLine(string.Format("USE [master] \n CREATE DATABASE [{0}] ON \n ( FILENAME = N'{1}')  \n FOR ATTACH  \n", SqlAdiKoru(dgDataBaseList.Rows[i].Cells["ClsStrDbName"].Value.ToString()), SqlMetniKoru(dgDataBaseList.Rows[i].Cells["clsStrrDosyaPath"].Value.ToString())));
 
                                     pbStatus.Value += 1;
                                     lblStat.Text = pbStatus.Value.ToString() + " . Veritabanı İşlemi Yapılıyor... / " + pbStatus.Maximum.ToString();
                                     Application.DoEvents();
                                 }
-                                catch (Exception)
+                                catch (Exception hata)
                                 {
                                     blnHataVarmi = true;
+                                    dgDataBaseList.Rows[i].Cells["Mesaj"].Value = hata.Message;
                                 }
                                 // blnHataVarmi is cleared after each row, so one failure does not
                                 // block the refresh for later rows.
@@ -834,9 +834,8 @@ namespace GalriRo
             backgroundWorker1.WorkerSupportsCancellation = true;
             backgroundWorker1.WorkerReportsProgress = true;
 
-            // This turns off the cross-thread check, so the CloudBaglan thread and
-            // backgroundWorker1 can touch controls without an InvalidOperationException being
-            // raised.
+            // This turns off the cross-thread check, which raises an InvalidOperationException
+            // when a control is touched from a thread other than its own.
             Control.CheckForIllegalCrossThreadCalls = false;
 
             pbRestore.Minimum = 0;

@@ -47,6 +47,7 @@ namespace GalriRo
 
         private void btnKur_Click(object sender, EventArgs e)
         {
+            blnServisKurulumuHataVarmi = false;
             if (blnUygulamaYoneticiOlarakBasladi)
             {
                 try
@@ -216,19 +217,21 @@ namespace GalriRo
                     KlasorOlustur(strServicePath);
                 }
 
-                // On Windows, path case is ignored, so "\SERVICE" here and "\Service\" above are
-                // the same folder. This copies the Configuration.ini, Connection.ini and
-                // AutoBackUp.sql written above, plus every other file in that folder, into
-                // strServicePath, overwriting older copies.
-                DirectoryInfo dirInfo = new DirectoryInfo(strProgramPath + @"\SERVICE");
-                FileInfo[] dosyalar = dirInfo.GetFiles();
-                foreach (FileInfo fileInfo in dosyalar)
-                {
-                    File.Copy(fileInfo.FullName, strServicePath + @"\" + fileInfo.Name, true);
-                }
-
                 try
                 {
+                    // On Windows, path case is ignored, so "\SERVICE" here and "\Service\" above
+                    // are the same folder. This copies the Configuration.ini, Connection.ini and
+                    // AutoBackUp.sql written above, plus every other file in that folder, into
+                    // strServicePath, overwriting older copies. A file there that is in use, such
+                    // as the running service's, fails the copy, which is reported as a failed
+                    // install.
+                    DirectoryInfo dirInfo = new DirectoryInfo(strProgramPath + @"\SERVICE");
+                    FileInfo[] dosyalar = dirInfo.GetFiles();
+                    foreach (FileInfo fileInfo in dosyalar)
+                    {
+                        File.Copy(fileInfo.FullName, strServicePath + @"\" + fileInfo.Name, true);
+                    }
+
                     ServisKur(strServicePath + @"\ORKADBSERVICE.exe", strServisAdi);
                     ServisBaslat(strServisAdi);
 
@@ -367,6 +370,11 @@ namespace GalriRo
                     {
                         DataTable dtbl = OnlineVtSorgulaFirmaUnvanli(nudYil.Value.ToString());
                         dgBackPlan.DataSource = dtbl;
+
+                        for (int i = 0; i < dgBackPlan.Rows.Count; i++)
+                        {
+                            dgBackPlan.Rows[i].Cells["dgBackPlanİsaret"].Value = false;
+                        }
                     }
                 }
                 else
@@ -379,16 +387,17 @@ namespace GalriRo
 
         private void btnServisKaldir_Click(object sender, EventArgs e)
         {
+            blnServisKaldirmaTamam = false;
             try
             {
-                // The service is stopped before removal. Any exception is swallowed here, and a
-                // message appears only when blnServisKaldirmaTamam is set.
+                // The service is stopped before removal. An exception is shown here, and the
+                // success message appears only when blnServisKaldirmaTamam is set.
                 ServisDurdur(strServisAdi);
                 ServisKaldir(GetServiceImagePath(strServisAdi), strServisAdi);
             }
-            catch (Exception)
+            catch (Exception hata)
             {
-
+                MessageBox.Show(hata.Message);
             }
 
             if (blnServisKaldirmaTamam)
@@ -639,9 +648,11 @@ namespace GalriRo
                     // when a .zip of that name already exists.
                     if (File.Exists(strDosyaYol + ".BAK"))
                     {
-                        ZipFile zf = new ZipFile();
-                        zf.AddFile((strDosyaYol + ".BAK"));
-                        zf.Save(strDosyaYol + ".zip");
+                        using (ZipFile zf = new ZipFile())
+                        {
+                            zf.AddFile((strDosyaYol + ".BAK"));
+                            zf.Save(strDosyaYol + ".zip");
+                        }
                     }
 
                     if (File.Exists(strDosyaYol + ".zip"))

@@ -42,6 +42,7 @@ namespace GalriRo
                 else
                 {
                     MessageBox.Show("Program Dizini Altında komut.sql Dosyası Yok. Lütfen Dosyanızı Kopyalayınız...", "Dosya Kontrol", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
                 }
                 for (int i = 0; i < gvTopluKomut.Rows.Count; i++)
                 {
@@ -51,35 +52,37 @@ namespace GalriRo
                         {
                             // Each ticked database gets its own connection, built from the shared
                             // server name and credentials plus that row's database name.
-                            SqlConnection baglanti = new SqlConnection(string.Format("Server = {0}; DataBase =  {1} ; User id = {2} ; Password = {3} ; MultipleActiveResultSets=true", strRalvaroSqlSunucuAdi, gvTopluKomut.Rows[i].Cells["VtAdi"].Value.ToString(), strRalvaroSqlKullaniciAdi, strRalvaroSqlSifre));
-                            if (baglanti.State == ConnectionState.Closed)
+                            using (SqlConnection baglanti = new SqlConnection(string.Format("Server = {0}; DataBase =  {1} ; User id = {2} ; Password = {3} ; MultipleActiveResultSets=true", strRalvaroSqlSunucuAdi, gvTopluKomut.Rows[i].Cells["VtAdi"].Value.ToString(), strRalvaroSqlKullaniciAdi, strRalvaroSqlSifre)))
                             {
-                                baglanti.Open();
+                                if (baglanti.State == ConnectionState.Closed)
+                                {
+                                    baglanti.Open();
 
-                                string structaktariholdur= gvTopluKomut.Rows[i].Cells["VtAdi"].Value.ToString();
+                                    string structaktariholdur= gvTopluKomut.Rows[i].Cells["VtAdi"].Value.ToString();
 
-                                // Every "2016" in the database name becomes "2017", so a database
-                                // named X2016 fills the script with X2017. Names without "2016"
-                                // pass through unchanged.
-                                string structaktari = structaktariholdur.Replace("2016", "2017");
+                                    // Every "2016" in the database name becomes "2017", so a database
+                                    // named X2016 fills the script with X2017. Names without "2016"
+                                    // pass through unchanged.
+                                    string structaktari = structaktariholdur.Replace("2016", "2017");
 
-                                // The script is read again for every ticked database using Windows
-                                // code page 1254 (Turkish), so Turkish characters saved in that
-                                // encoding come through intact.
-                                var strKomutDosyaSql = File.ReadAllText(strProgramPath + "\\komut.sql",Encoding.GetEncoding(1254));
+                                    // The script is read again for every ticked database using Windows
+                                    // code page 1254 (Turkish), so Turkish characters saved in that
+                                    // encoding come through intact.
+                                    var strKomutDosyaSql = File.ReadAllText(strProgramPath + "\\komut.sql",Encoding.GetEncoding(1254));
 
-                                // Each "@1" in the script text is replaced by that adjusted name
-                                // before execution. This is plain text substitution, not a SQL
-                                // parameter.
-                                SqlCommand cmd = new SqlCommand(strKomutDosyaSql.Replace("@1",structaktari), baglanti);
-                                cmd.ExecuteNonQuery();
-                                baglanti.Close();
-                                gvTopluKomut.Rows[i].Cells["dtTopluMesaj"].Value = "KOMUT BAŞARIYLA TAMAMLANDI";
-                            }
+                                    // Each "@1" in the script text is replaced by that adjusted name
+                                    // before execution. This is plain text substitution, not a SQL
+                                    // parameter.
+                                    SqlCommand cmd = new SqlCommand(strKomutDosyaSql.Replace("@1",structaktari), baglanti);
+                                    cmd.ExecuteNonQuery();
+                                    baglanti.Close();
+                                    gvTopluKomut.Rows[i].Cells["dtTopluMesaj"].Value = "KOMUT BAŞARIYLA TAMAMLANDI";
+                                }
 
-                            if (baglanti.State == ConnectionState.Executing)
-                            {
-                                MessageBox.Show("Bir Önceki Veritabanına Ait Olan İşlem Halen Çalışıyor, Lütfen Daha Sonra Tekrar Deneyiniz", "Toplu Komut Çalıştırma İşlemleri", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                if (baglanti.State == ConnectionState.Executing)
+                                {
+                                    MessageBox.Show("Bir Önceki Veritabanına Ait Olan İşlem Halen Çalışıyor, Lütfen Daha Sonra Tekrar Deneyiniz", "Toplu Komut Çalıştırma İşlemleri", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                }
                             }
                         }
 

@@ -332,7 +332,7 @@ namespace GalriRo
         #region RALVARO ReStore Moduler
         internal void vdModulerReStore(string strModulAdi, string SourceVt, string DestVt)
         {
-            SqlCommand DestTables = new SqlCommand(string.Format("Select name FROM {0}.sys.tables Where name LIKE @ModulAdi + '%' ORDER BY NAME", DestVt), RalvaroSqlCnn);
+            SqlCommand DestTables = new SqlCommand(string.Format("Select name FROM {0}.sys.tables Where name LIKE @ModulAdi + '%' ORDER BY NAME", SourceVt), RalvaroSqlCnn);
             DestTables.Parameters.AddWithValue("@ModulAdi", (object)strModulAdi ?? DBNull.Value);
             SqlDataReader drDestTabllar = DestTables.ExecuteReader();
             DataTable dtDestTablolar = new DataTable();
@@ -344,7 +344,7 @@ namespace GalriRo
             }
             foreach (object strVtTablosu in aryDestTabllar)
             {
-                SqlCommand cmdDrop = new SqlCommand(string.Format("DROP TABLE {0}.dbo.[{1}]",DestVt,strVtTablosu.ToString().Replace("]", "]]")),RalvaroSqlCnn);
+                SqlCommand cmdDrop = new SqlCommand(string.Format("DROP TABLE IF EXISTS {0}.dbo.[{1}]",DestVt,strVtTablosu.ToString().Replace("]", "]]")),RalvaroSqlCnn);
                 cmdDrop.ExecuteScalar();
             }
 
@@ -399,6 +399,7 @@ namespace GalriRo
                 {
                     txtSqlVersion.Text = Dr.GetString(0);
                 }
+                Dr.Close();
             }
             catch (Exception)
             {
@@ -447,6 +448,7 @@ namespace GalriRo
                 {
                     txtSqlVersion.Text = Dr.GetString(0);
                 }
+                Dr.Close();
             }
             catch (Exception)
             {	 
@@ -459,7 +461,7 @@ namespace GalriRo
         {
             System.Collections.ArrayList serverList = new ArrayList();
             DataTable dt = SqlDataSourceEnumerator.Instance.GetDataSources();
-            cbServerList.Items.Clear();
+            Invoke((MethodInvoker)delegate { cbServerList.Items.Clear(); });
 
             foreach (DataRow dr in dt.Rows)
             {
@@ -470,10 +472,13 @@ namespace GalriRo
                 serverName = "";
             }
 
-            foreach (object objServerName in serverList)
+            Invoke((MethodInvoker)delegate
             {
-                cbServerList.Items.Add(objServerName);
-            }
+                foreach (object objServerName in serverList)
+                {
+                    cbServerList.Items.Add(objServerName);
+                }
+            });
 
             blnSqlBrowsBittimi = true;
         }

@@ -413,11 +413,17 @@ namespace GalriRo
             try
             {
 
-                // The list without titles is loaded only when this check or the titled query
-                // throws.
+                // The list without titles is loaded when there are no general definitions, or
+                // when this check or the titled query throws.
                 if(RalvaroGenelTanimVarmi(this.SqlServer))
                 {
                     DataTable dt =  OnlineVtSorgulaFirmaUnvanli();
+                    bsDrop.DataSource = dt;
+                    dgDrop.DataSource = bsDrop;
+                }
+                else
+                {
+                    DataTable dt = OnlineVtSorgulaFirmaUnvanSiz();
                     bsDrop.DataSource = dt;
                     dgDrop.DataSource = bsDrop;
                 }
@@ -471,7 +477,14 @@ namespace GalriRo
         #region Labeller
         private void pbOpenFolder_DoubleClick(object sender, EventArgs e)
         {
-            System.Diagnostics.Process.Start(txtVeriTabaniYolu.Text);
+            try
+            {
+                System.Diagnostics.Process.Start(txtVeriTabaniYolu.Text);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
         private void pictureBox3_DoubleClick(object sender, EventArgs e)
         {
@@ -557,9 +570,9 @@ namespace GalriRo
                             RestoreDatabase(dgReStore.Rows[i].Cells["rsdbname"].Value.ToString(), dgReStore.Rows[i].Cells["clsBackUpDosyaPath"].Value.ToString(), i, dgReStore.Rows[i].Cells["rsOzgunDosya"].Value.ToString(), dgReStore.Rows[i].Cells["rsOzgunLogDosya"].Value.ToString());
                             if (i >= 10)
                             {
-                                dgReStore.FirstDisplayedScrollingRowIndex = i - 10;
+                                Invoke((MethodInvoker)delegate { dgReStore.FirstDisplayedScrollingRowIndex = i - 10; });
                             }
-                            Application.DoEvents();
+                            Invoke((MethodInvoker)Application.DoEvents);
                             // BackgroundWorker throws InvalidOperationException here unless
                             // WorkerReportsProgress is enabled. The progress handler is empty, so
                             // the bars are not moved by this call.
@@ -571,13 +584,13 @@ namespace GalriRo
                         {
 
                             e.Cancel = true;
-                            MessageBox.Show("İşlem Kullanıcı Tarafından İptal Edildi...", "Yedek Geri Alma  İşlemleri", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                            Invoke((MethodInvoker)delegate { MessageBox.Show("İşlem Kullanıcı Tarafından İptal Edildi...", "Yedek Geri Alma  İşlemleri", MessageBoxButtons.OK, MessageBoxIcon.Exclamation); });
                             break;
                         }
                        
                     }
 
-                    btnRestoreDurdur.Visible = false;
+                    Invoke((MethodInvoker)delegate { btnRestoreDurdur.Visible = false; });
                 }
                 if (e.Argument.ToString() == enmIslemler.Backup.ToString())
                 {
@@ -596,13 +609,13 @@ namespace GalriRo
                             {
 
                                 e.Cancel = true;
-                                MessageBox.Show("İşlem Kullanıcı Tarafından İptal Edildi...", "Yedek  Alma İşlemleri", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                                Invoke((MethodInvoker)delegate { MessageBox.Show("İşlem Kullanıcı Tarafından İptal Edildi...", "Yedek  Alma İşlemleri", MessageBoxButtons.OK, MessageBoxIcon.Exclamation); });
                                 break;
                             }
                         }
                         catch (Exception ex)
                         {
-                            MessageBox.Show(ex.Message);
+                            Invoke((MethodInvoker)delegate { MessageBox.Show(ex.Message); });
                         }
                     }
 
@@ -622,7 +635,7 @@ namespace GalriRo
                                 strBackPath = txtBackUpFolder.Text + "\\" + Path.GetFileName(dosyam);
                                 // strBackPath keeps only the last copied file, which is the one
                                 // restored or deleted below.
-                                BackUpFileInfo(strBackPath);
+                                Invoke((MethodInvoker)delegate { BackUpFileInfo(strBackPath); });
                             }
                             catch (Exception)
                             {
@@ -633,67 +646,77 @@ namespace GalriRo
                     }
                     else
                     {
-                        MessageBox.Show("Bu Bölümde Birden Fazla BACKUP Dosyası Üzerinde İşlem Yapamazsınız...");
-                        panel2.BackgroundImage = Resources._1362340696_kthememgr;
-                    }
-                    if (blDragDropRestoreBasarili)
-                    {
-                        DialogResult secenek = MessageBox.Show(lblSonucVeritabani.Text + " Veritabanı Geri Yüklenecek, İşleme Devam Edilsin mi ?", "Yedek Gerialma İşlemleri", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
-                        if (secenek == DialogResult.Yes)
+                        Invoke((MethodInvoker)delegate
                         {
-                            FrmDragDropReStore drgReStore = new FrmDragDropReStore();
-                            drgReStore.ShowDialog();
-                            if (drgReStore.blnSecenek == true)
+                            MessageBox.Show("Bu Bölümde Birden Fazla BACKUP Dosyası Üzerinde İşlem Yapamazsınız...");
+                            panel2.BackgroundImage = Resources._1362340696_kthememgr;
+                        });
+                    }
+                    // The confirmation, the dialogs and the labels belong to the window's thread.
+                    Invoke((MethodInvoker)delegate
+                    {
+                        if (blDragDropRestoreBasarili)
+                        {
+                            DialogResult secenek = MessageBox.Show(lblSonucVeritabani.Text + " Veritabanı Geri Yüklenecek, İşleme Devam Edilsin mi ?", "Yedek Gerialma İşlemleri", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+                            if (secenek == DialogResult.Yes)
                             {
-                                // The dialog's choice decides between restoring under the original
-                                // names shown in the labels and handing the file to the modular
-                                // restore form.
-                                RestoreDatabase(lblSonucVeritabani.Text, strBackPath, lblOzgunDosya.Text, lblOzgunLogDosya.Text);
+                                FrmDragDropReStore drgReStore = new FrmDragDropReStore();
+                                drgReStore.ShowDialog();
+                                if (drgReStore.blnSecenek == true)
+                                {
+                                    // The dialog's choice decides between restoring under the original
+                                    // names shown in the labels and handing the file to the modular
+                                    // restore form.
+                                    RestoreDatabase(lblSonucVeritabani.Text, strBackPath, lblOzgunDosya.Text, lblOzgunLogDosya.Text);
+                                }
+                                else
+                                {
+                                    FrmModulerGeriAlma Frm = new FrmModulerGeriAlma();
+                                    Frm.RalvaroSqlCnn = RalvaroSqlCnn;
+                                    Frm.SqlServer = SqlServer;
+                                    Frm.txtVeritabaniYolu = txtVeriTabaniYolu.Text;
+                                    Frm.strBackFilePath = strBackPath;
+                                    Frm.strOzgunDosya = lblOzgunDosya.Text;
+                                    Frm.ShowDialog();
+                                }
+
                             }
                             else
                             {
-                                FrmModulerGeriAlma Frm = new FrmModulerGeriAlma();
-                                Frm.RalvaroSqlCnn = RalvaroSqlCnn;
-                                Frm.SqlServer = SqlServer;
-                                Frm.txtVeritabaniYolu = txtVeriTabaniYolu.Text;
-                                Frm.strBackFilePath = strBackPath;
-                                Frm.strOzgunDosya = lblOzgunDosya.Text;
-                                Frm.ShowDialog();
+                            
+                                System.Windows.Forms.MessageBox.Show("Yedek Geri Yükleme İşlemlerinden Vazgeçildi...", "Yedek Gerialma İşlemleri", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                                // On refusal, the backup copied into the backup folder is deleted and
+                                // the backup details shown on the form are cleared.
+                                File.Delete(strBackPath);
+                                lblSonucMesaj.Text = null;
+                                lblSonucSonYedekTarih.Text = null;
+                                lblSonucVeritabani.Text = null;
+                                lblSonucYedekAlinanSunucu.Text = null;
+                                lblSonucYedekVersion.Text = null;
+                                lblOzgunDosya.Text = null;
+                                lblOzgunLogDosya.Text = null;
                             }
-
                         }
                         else
                         {
-                            
-                            System.Windows.Forms.MessageBox.Show("Yedek Geri Yükleme İşlemlerinden Vazgeçildi...", "Yedek Gerialma İşlemleri", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
-                            // On refusal, the backup copied into the backup folder is deleted and
-                            // the backup details shown on the form are cleared.
-                            File.Delete(strBackPath);
-                            lblSonucMesaj.Text = null;
-                            lblSonucSonYedekTarih.Text = null;
-                            lblSonucVeritabani.Text = null;
-                            lblSonucYedekAlinanSunucu.Text = null;
-                            lblSonucYedekVersion.Text = null;
-                            lblOzgunDosya.Text = null;
-                            lblOzgunLogDosya.Text = null;
+                            MessageBox.Show("Yedek Dosya Bilgileri Alınamadı !!!");
                         }
-                    }
-                    else
-                    {
-                        MessageBox.Show("Yedek Dosya Bilgileri Alınamadı !!!");
-                    }
+                    });
                 }
                 if (e.Argument.ToString() == enmIslemler.SQL_BROWSE.ToString())
                 {
                     // The connect button is moved to a fixed position while the server list is
                     // being read.
-                    LctBaglanButon.X = 49;
-                    LctBaglanButon.Y = 125;
-                    btnBaglan.Location = LctBaglanButon;
-                    pbSqlBrowser.Location = LctSqlBrowserProgress;
-                    pbSqlBrowser.Visible = true;
-                    btnBaglan.Enabled = false;
-                    lblSqlBrowser.Text = "<-- SQL SUNUCULAR LİSTELENİYOR, LÜTFEN BEKLEYİNİZ...";
+                    Invoke((MethodInvoker)delegate
+                    {
+                        LctBaglanButon.X = 49;
+                        LctBaglanButon.Y = 125;
+                        btnBaglan.Location = LctBaglanButon;
+                        pbSqlBrowser.Location = LctSqlBrowserProgress;
+                        pbSqlBrowser.Visible = true;
+                        btnBaglan.Enabled = false;
+                        lblSqlBrowser.Text = "<-- SQL SUNUCULAR LİSTELENİYOR, LÜTFEN BEKLEYİNİZ...";
+                    });
                     SqlServerBrowser();
                 }
         }
@@ -803,6 +826,10 @@ namespace GalriRo
                 if (DragDropDosyalarRestore.Length > 1)
                 {
                     blDragDropRestore = false;
+                }
+                else
+                {
+                    blDragDropRestore = true;
                 }
             }
         }

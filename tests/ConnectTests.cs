@@ -67,6 +67,11 @@ namespace GalriRo.Tests
                     Assert.False(Ui.Field<bool>(form, "blnSqlBaglanti"));
                     Assert.All(Ui.Field<TabControl>(form, "tabSecenekler").TabPages.Cast<TabPage>(), page => Assert.False(page.Enabled));
                     Assert.NotEqual(server.DataFolder, Ui.Field<TextBox>(form, "txtVeriTabaniYolu").Text);
+
+                    server.Connect(form);
+                    Assert.True(Ui.Field<bool>(form, "blnSqlBaglanti"));
+                    server.Connect(form, "wrong");
+                    Assert.False(Ui.Field<bool>(form, "blnSqlBaglanti"));
                 });
             }
         }

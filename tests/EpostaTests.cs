@@ -33,13 +33,13 @@ namespace GalriRo.Tests
                     Ui.Dialogs[typeof(FrmEposta)] = dialog =>
                     {
                         attached = ((FrmEposta)dialog).lblAttachFile.Text;
-                        Ui.Watch(Ui.Field<System.ComponentModel.BackgroundWorker>(dialog, "backgroundWorker1"));
                         Ui.Field<TextBox>(dialog, "txtEposta").Text = "alici@example.com";
                         Ui.Field<TextBox>(dialog, "txtGonderen").Text = "Muhasebe";
                         Ui.Field<TextBox>(dialog, "txtKonu").Text = "Haftalik yedek";
                         Ui.Field<TextBox>(dialog, "txtIleti").Text = "Yedek ektedir.";
                         Ui.Click(dialog, "btnGonder");
                         Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(dialog, "backgroundWorker1").IsBusy);
+                        Assert.False(Ui.Field<ProgressBar>(dialog, "pbMail").Visible);
                         dialog.Close();
                     };
                     send.PerformClick();

@@ -54,7 +54,7 @@ namespace GalriRo.Tests
                 {
                     FrmVeriTabanı form = server.Open("ATTACH");
                     DataGridView grid = Ui.Field<DataGridView>(form, "dgDataBaseList");
-                    Ui.Field<TextBox>(form, "txtAnahtarKelime").Text = "RALVARO";
+                    Ui.Field<TextBox>(form, "txtAnahtarKelime").Text = "ralvaro";
                     Ui.Click(form, "btnSorgula");
                     DataGridViewRow row = Assert.Single(grid.Rows.Cast<DataGridViewRow>());
                     Assert.Equal(First, row.Cells["ClsStrDbName"].Value);
@@ -62,8 +62,11 @@ namespace GalriRo.Tests
                     Assert.Equal(Path.Combine(server.DataFolder, First + "_log.ldf"), row.Cells["clsStrLogPath"].Value);
 
                     row.Cells["isaret"].Value = true;
+                    Ui.Field<CheckBox>(form, "cbAttachSorgu").Checked = true;
                     Ui.Click(form, "btnKaydet");
                     Assert.Equal(First + "  VeriTabanı Başarıyla Eklendi...", row.Cells["Mesaj"].Value);
+                    Assert.Contains("CREATE DATABASE [" + First + "] ON \n ( FILENAME = N'" + Path.Combine(server.DataFolder, First + ".mdf") + "')",
+                        File.ReadAllText(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "INSERT.SQL")));
                 });
                 Assert.Equal(First + "," + Second, server.Databases());
                 Assert.Equal("vida", Item(server, First));
@@ -119,6 +122,7 @@ namespace GalriRo.Tests
                     grid.Rows[2].Cells["bkisaret"].Value = true;
                     Ui.Click(form, "btnYedeklemeBaslat");
                     WaitForWorker(form);
+                    Assert.Single(Ui.Messages);
                     Assert.Equal(First + "  Veritabanı Başarıyla Yedeklendi...", grid.Rows[0].Cells["bkMesaj"].Value);
                     Assert.Equal(Third + "  Veritabanı Başarıyla Yedeklendi...", grid.Rows[2].Cells["bkMesaj"].Value);
                 });
@@ -134,6 +138,7 @@ namespace GalriRo.Tests
                 Stock(server, First, "vida");
                 server.Execute("BACKUP DATABASE [" + First + "] TO DISK = @p0 WITH INIT", Path.Combine(server.BackupFolder, First + ".BAK"));
                 server.Execute("DROP DATABASE [" + First + "]");
+                server.Execute("CREATE DATABASE [" + Second + "]");
                 Ui.Run(() =>
                 {
                     FrmVeriTabanı form = server.Open("RESTORE");
@@ -149,7 +154,19 @@ namespace GalriRo.Tests
                     row.Cells["rsisaret"].Value = true;
                     Ui.Click(form, "btnGeriAl");
                     WaitForWorker(form);
+                    Assert.Single(Ui.Messages);
                     Assert.StartsWith("RESTORE DATABASE successfully processed", (string)row.Cells["rsmesaj"].Value);
+
+                    // With no general definitions the drop list is still loaded; after a restore, a
+                    // failing drop is reported as a failure.
+                    TabControl tabs = Ui.Field<TabControl>(form, "tabSecenekler");
+                    tabs.SelectedTab = tabs.TabPages["DROP"];
+                    Ui.Click(form, "button2");
+                    server.Execute("DROP DATABASE [" + Second + "]");
+                    DataGridView drop = Ui.Field<DataGridView>(form, "dgDrop");
+                    drop.Rows[1].Cells["ddisaret"].Value = true;
+                    Ui.Click(form, "btnDrop");
+                    Assert.Contains("does not exist", (string)drop.Rows[1].Cells["ddMesaj"].Value);
                 });
                 Assert.Equal("vida", Item(server, First));
                 Assert.True(File.Exists(Path.Combine(server.DataFolder, First + ".mdf")));
@@ -190,16 +207,23 @@ namespace GalriRo.Tests
             using (SqlStandIn server = new SqlStandIn())
             {
                 Stock(server, First, "vida");
-                server.Query(First, "CREATE TABLE PUB_FIS (no int); INSERT INTO PUB_FIS VALUES (7)");
+                server.Query(First, "CREATE TABLE PUB_FIS (no int); INSERT INTO PUB_FIS VALUES (7); CREATE TABLE PUB_CARI (ad nvarchar(20)); INSERT INTO PUB_CARI VALUES ('yeni')");
                 string dropped = Path.Combine(server.Folder, "yedek.bak");
                 server.Execute("BACKUP DATABASE [" + First + "] TO DISK = @p0 WITH INIT", dropped);
                 server.Query(First, "DELETE FROM STOK");
                 Stock(server, Second, "pul");
-                server.Query(Second, "CREATE TABLE PUB_FIS (no int); INSERT INTO PUB_FIS VALUES (1)");
+                server.Query(Second, "CREATE TABLE PUB_FIS (no int); INSERT INTO PUB_FIS VALUES (1); CREATE TABLE PUB_NOT (no int)");
+                string damaged = Path.Combine(server.Folder, "bozuk.bak");
+                File.WriteAllText(damaged, "not a backup");
                 Ui.Run(() =>
                 {
                     FrmVeriTabanı form = server.Open("DRAG");
                     Panel panel2 = Ui.Field<Panel>(form, "panel2");
+                    Drop(panel2, damaged);
+                    WaitForWorker(form);
+                    Assert.Equal("Yedek Dosya Bilgileri Alınamadı !!!", Assert.Single(Ui.Messages));
+                    Ui.Messages.Clear();
+
                     Ui.Dialogs[typeof(FrmDragDropReStore)] = dialog => Ui.Click(dialog, "btnOzgunAdlar");
                     Drop(panel2, dropped);
                     WaitForWorker(form);
@@ -221,6 +245,8 @@ namespace GalriRo.Tests
                     WaitForWorker(form);
                     Assert.Equal("7", server.Query(Second, "SELECT no FROM PUB_FIS").Rows.Cast<System.Data.DataRow>().Single()[0].ToString());
                     Assert.Equal("pul", Item(server, Second));
+                    Assert.Equal("yeni", server.Query(Second, "SELECT ad FROM PUB_CARI").Rows[0][0]);
+                    Assert.Empty(server.Query(Second, "SELECT no FROM PUB_NOT").Rows);
 
                     Ui.Messages.Clear();
                     Ui.Answers.Enqueue(DialogResult.OK);
@@ -228,6 +254,12 @@ namespace GalriRo.Tests
                     Drop(panel2, dropped, dropped);
                     WaitForWorker(form);
                     Assert.Equal("Bu Bölümde Birden Fazla BACKUP Dosyası Üzerinde İşlem Yapamazsınız...", Ui.Messages[0]);
+
+                    Ui.Messages.Clear();
+                    Ui.Answers.Enqueue(DialogResult.No);
+                    Drop(panel2, dropped);
+                    WaitForWorker(form);
+                    Assert.Equal(First + " Veritabanı Geri Yüklenecek, İşleme Devam Edilsin mi ?", Ui.Messages[0]);
                 });
             }
         }

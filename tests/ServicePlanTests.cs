@@ -76,6 +76,16 @@ namespace GalriRo.Tests
                 DataRow cloud = server.Query("BULUT", "SELECT LisansNo, FirmaUnvani, SqlKullaniciAdi, BilgisayarAdi FROM SERVIS_KAYIT").Rows.Cast<DataRow>().Single();
                 Assert.Equal(new object[] { "4711", "ACME YAZILIM", SqlStandIn.Login, Environment.MachineName }, cloud.ItemArray);
 
+                // A service file in use fails Kur with a message; removed, the service installs anew.
+                using (new FileStream(Path.Combine(server.BackupFolder, "SERVICE", "Configuration.ini"), FileMode.Open, FileAccess.Read, FileShare.None))
+                    Ui.Click(form, "btnKur");
+                Assert.StartsWith("Servis Kurulum İşlemleri Sırasında Hatayla Karşılaşıldı... : Sharing violation", Ui.Messages.Last());
+                Reopen(form);
+                Ui.Click(form, "btnServisKaldir");
+                Reopen(form);
+                Ui.Click(form, "btnKur");
+                Assert.Equal("Servis Başarıyla Kuruldu ve Çalıştırıldı...", Ui.Messages.Last());
+
                 Reopen(form);
                 Assert.True(Ui.Field<CheckBox>(form, "cbServisYuklumu").Checked);
                 Ui.Messages.Clear();
@@ -92,6 +102,9 @@ namespace GalriRo.Tests
                 Ui.Field<CheckBox>(form, "cbCuma").Checked = true;
                 Ui.Field<CheckBox>(form, "cbTumRalvaroFirma").Checked = false;
                 DataGridView companies = Ui.Field<DataGridView>(form, "dgBackPlan");
+                NumericUpDown year = Ui.Field<NumericUpDown>(form, "nudYil");
+                year.Value--;
+                year.Value++;
                 Assert.Equal(2, companies.Rows.Count);
                 Ui.Click(form, "btnKur");
                 Assert.Contains("Otomatik Yedek Alma İşlemi İçin İşaretlenmiş Veritabanı Bulunamadı... Lütfen İşaretleme Yapınız...", Ui.Messages);
@@ -101,6 +114,12 @@ namespace GalriRo.Tests
                 Ui.Click(form, "btnKur");
                 Assert.Equal(new[] { "1", "5" }, Written("Configuration.ini").Skip(1).Take(4).Where((line, i) => i == 0 || i == 3));
                 Assert.StartsWith("BACKUP DATABASE [RALVARO_0002_" + Year + "] TO  DISK = N'" + server.BackupFolder + @"\RalvaroOtomatikYedeklemeServisi\\BETA .BAK' WITH NOFORMAT, NOINIT", Assert.Single(Written("AutoBackUp.sql")));
+
+                // Kaldır clicked twice: the second finds no service and is not reported as done.
+                Reopen(form);
+                Ui.Click(form, "btnServisKaldir");
+                Ui.Click(form, "btnServisKaldir");
+                Assert.NotEqual("Servis Kaldırma İşlemi Başarıyla Gerçekleştirildi...", Ui.Messages.Last());
             });
         }
     }

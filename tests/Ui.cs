@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -80,7 +79,9 @@ namespace GalriRo.Tests
                                 GC.SuppressFinalize(field.GetValue(form));
                         }
                     }
-                    watched.Clear();
+                    // Back to the program's own setting: a finalizer that runs at exit, off this
+                    // thread, would throw otherwise.
+                    Control.CheckForIllegalCrossThreadCalls = false;
                     done.Set();
                 });
                 if (!done.Wait(TimeSpan.FromMinutes(3)))
@@ -90,12 +91,16 @@ namespace GalriRo.Tests
                 throw new Exception(error.Message, error);
         }
 
-        /// <summary>The main window, created and shown as Program.Main does.</summary>
+        /// <summary>
+        /// The main window, created and shown as Program.Main does. Its load turns the cross-thread
+        /// check off; it is turned back on for the test, so a control touched from another thread
+        /// throws.
+        /// </summary>
         public static FrmVeriTabanı MainForm()
         {
             FrmVeriTabanı form = new FrmVeriTabanı();
-            Watch(Field<BackgroundWorker>(form, "backgroundWorker1"));
             form.Show();
+            Control.CheckForIllegalCrossThreadCalls = true;
             Application.DoEvents();
             return form;
         }
@@ -113,42 +118,9 @@ namespace GalriRo.Tests
             }
         }
 
-        private static readonly List<BackgroundWorker> watched = new List<BackgroundWorker>();
-        private static readonly HashSet<BackgroundWorker> finished = new HashSet<BackgroundWorker>();
-        private static int skipped;
-
-        /// <summary>
-        /// Follows one of the program's background workers. Its DoWork changes controls and opens
-        /// dialogs from its own thread, and Mono cannot draw on two threads at once, so this thread
-        /// draws nothing while a followed worker's DoWork runs (for at most five seconds: a DoWork
-        /// that throws never reaches it). A handler after the program's own one tells when DoWork
-        /// has returned.
-        /// </summary>
-        public static void Watch(BackgroundWorker worker)
-        {
-            worker.DoWork += (sender, e) =>
-            {
-                lock (finished)
-                    finished.Add(worker);
-            };
-            watched.Add(worker);
-        }
-
-        /// <summary>Pumps this thread's messages, unless a followed worker's DoWork runs.</summary>
+        /// <summary>Pumps this thread's messages.</summary>
         public static void Pump()
         {
-            bool running;
-            lock (finished)
-            {
-                finished.RemoveWhere(worker => !worker.IsBusy);
-                running = watched.Any(worker => worker.IsBusy && !finished.Contains(worker));
-            }
-            if (running && skipped++ < 250)
-            {
-                Thread.Sleep(20);
-                return;
-            }
-            skipped = 0;
             Application.DoEvents();
         }
 

@@ -136,6 +136,8 @@ namespace SqlServerStandIn
                 if (!StatementStarts.Contains(token.Value))
                     continue;
                 Token previous = tokens[i - 1];
+                if (token.Is("IF") && previous.Is("TABLE"))
+                    continue;
                 if (token.Is("SELECT") && (previous.Is("UNION") || previous.Is("ALL") || previous.Is("EXCEPT") || previous.Is("INTERSECT")
                     || (first == "INSERT" && !selectSeen) || (first == "CREATE" && !selectSeen && previous.Is("AS"))))
                 {
