@@ -332,6 +332,8 @@ namespace GalriRo
         #region RALVARO ReStore Moduler
         internal void vdModulerReStore(string strModulAdi, string SourceVt, string DestVt)
         {
+            // The module's tables are listed from the backup's database (SourceVt); each one
+            // replaces its namesake in DestVt, and DestVt's other tables stay.
             SqlCommand DestTables = new SqlCommand(string.Format("Select name FROM {0}.sys.tables Where name LIKE @ModulAdi + '%' ORDER BY NAME", SourceVt), RalvaroSqlCnn);
             DestTables.Parameters.AddWithValue("@ModulAdi", (object)strModulAdi ?? DBNull.Value);
             SqlDataReader drDestTabllar = DestTables.ExecuteReader();
