@@ -58,12 +58,10 @@ namespace GalriRo
                                 {
                                     baglanti.Open();
 
-                                    string structaktariholdur= gvTopluKomut.Rows[i].Cells["VtAdi"].Value.ToString();
-
                                     // Every "2016" in the database name becomes "2017", so a database
                                     // named X2016 fills the script with X2017. Names without "2016"
                                     // pass through unchanged.
-                                    string structaktari = structaktariholdur.Replace("2016", "2017");
+                                    string strKomutVtAdi = gvTopluKomut.Rows[i].Cells["VtAdi"].Value.ToString().Replace("2016", "2017");
 
                                     // The script is read again for every ticked database using Windows
                                     // code page 1254 (Turkish), so Turkish characters saved in that
@@ -73,7 +71,7 @@ namespace GalriRo
                                     // Each "@1" in the script text is replaced by that adjusted name
                                     // before execution. This is plain text substitution, not a SQL
                                     // parameter.
-                                    SqlCommand cmd = new SqlCommand(strKomutDosyaSql.Replace("@1",structaktari), baglanti);
+                                    SqlCommand cmd = new SqlCommand(strKomutDosyaSql.Replace("@1",strKomutVtAdi), baglanti);
                                     cmd.ExecuteNonQuery();
                                     baglanti.Close();
                                     gvTopluKomut.Rows[i].Cells["dtTopluMesaj"].Value = "KOMUT BAŞARIYLA TAMAMLANDI";

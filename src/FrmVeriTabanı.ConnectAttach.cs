@@ -382,7 +382,7 @@ namespace GalriRo
             ArrayList arraydata = new ArrayList();
             DataTable viewOnline = OnlineVtSorgulaFirmaUnvanSiz();
 
-            DataTable viewLogs = OnlineVtSorgulaWithFiles();
+            DataTable viewOnlineFiles = OnlineVtSorgulaWithFiles();
 
             bool IsOnline = true;
 
@@ -410,14 +410,14 @@ namespace GalriRo
 
                 logblnCntrl = true;
 
-                foreach (DataRow vewLogRow in viewLogs.Rows)
+                foreach (DataRow onlineFileRow in viewOnlineFiles.Rows)
                 {
                     if (!(XFile.LastIndexOf(".MDF") == -1))
                     {
                         // Skips an .MDF whose name without extension, upper-cased, equals the
                         // logical name (column 0) of an online RALVARO data file. Example:
                         // "RALVARO_A.MDF" is compared as "RALVARO_A".
-                        if (vewLogRow[0].ToString().ToUpper() == XFile.Remove(XFile2.LastIndexOf(".MDF")))
+                        if (onlineFileRow[0].ToString().ToUpper() == XFile.Remove(XFile2.LastIndexOf(".MDF")))
                             logblnCntrl = false;
                     }
                 }
@@ -435,7 +435,7 @@ namespace GalriRo
                             {
                                 IsOnline = true;
 
-                                foreach (DataRow dr in viewLogs.Rows)
+                                foreach (DataRow dr in viewOnlineFiles.Rows)
                                 {
                                     // Exact, case-sensitive comparison of the log file path with
                                     // the physical_name of online data files.

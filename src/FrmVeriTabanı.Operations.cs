@@ -522,7 +522,7 @@ namespace GalriRo
         #region VeriTabaniVarMi
         public bool VeriTabaniVarmi(Server SqlSrv, string Veritabani)
         {
-            bool RalvaroGenelTanimVarmi = false;
+            bool blnVeriTabaniVarmi = false;
             try
             {
 
@@ -530,7 +530,7 @@ namespace GalriRo
                 {
                     if (Db.Name == Veritabani)
                     {
-                        RalvaroGenelTanimVarmi = true;
+                        blnVeriTabaniVarmi = true;
                     }
                 }
                
@@ -540,7 +540,7 @@ namespace GalriRo
             {
                 MessageBox.Show(Hata.Message);
             }
-            return RalvaroGenelTanimVarmi;
+            return blnVeriTabaniVarmi;
         }
         #endregion
         #region ServisBaslat

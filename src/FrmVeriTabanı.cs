@@ -334,25 +334,25 @@ namespace GalriRo
         {
             // The module's tables are listed from the backup's database (SourceVt); each one
             // replaces its namesake in DestVt, and DestVt's other tables stay.
-            SqlCommand DestTables = new SqlCommand(string.Format("Select name FROM {0}.sys.tables Where name LIKE @ModulAdi + '%' ORDER BY NAME", SourceVt), RalvaroSqlCnn);
-            DestTables.Parameters.AddWithValue("@ModulAdi", (object)strModulAdi ?? DBNull.Value);
-            SqlDataReader drDestTabllar = DestTables.ExecuteReader();
-            DataTable dtDestTablolar = new DataTable();
-            dtDestTablolar.Load(drDestTabllar);
-            ArrayList aryDestTabllar = new ArrayList();
-            foreach (DataRow dr2 in dtDestTablolar.Rows)
+            SqlCommand SourceTables = new SqlCommand(string.Format("Select name FROM {0}.sys.tables Where name LIKE @ModulAdi + '%' ORDER BY NAME", SourceVt), RalvaroSqlCnn);
+            SourceTables.Parameters.AddWithValue("@ModulAdi", (object)strModulAdi ?? DBNull.Value);
+            SqlDataReader drSourceTablolar = SourceTables.ExecuteReader();
+            DataTable dtSourceTablolar = new DataTable();
+            dtSourceTablolar.Load(drSourceTablolar);
+            ArrayList arySourceTablolar = new ArrayList();
+            foreach (DataRow dr2 in dtSourceTablolar.Rows)
             {
-                aryDestTabllar.Add(dr2[0]);
+                arySourceTablolar.Add(dr2[0]);
             }
-            foreach (object strVtTablosu in aryDestTabllar)
+            foreach (object strVtTablosu in arySourceTablolar)
             {
                 SqlCommand cmdDrop = new SqlCommand(string.Format("DROP TABLE IF EXISTS {0}.dbo.[{1}]",DestVt,strVtTablosu.ToString().Replace("]", "]]")),RalvaroSqlCnn);
                 cmdDrop.ExecuteScalar();
             }
 
-            foreach (object strRestPath in aryDestTabllar)
+            foreach (object strVtTablosu in arySourceTablolar)
             {
-                SqlCommand cmdReStoreTable = new SqlCommand(string.Format("Select * INTO {0}.dbo.[{1}] FROM {2}.dbo.[{1}]",DestVt,strRestPath.ToString().Replace("]", "]]"),SourceVt), RalvaroSqlCnn);
+                SqlCommand cmdReStoreTable = new SqlCommand(string.Format("Select * INTO {0}.dbo.[{1}] FROM {2}.dbo.[{1}]",DestVt,strVtTablosu.ToString().Replace("]", "]]"),SourceVt), RalvaroSqlCnn);
                 cmdReStoreTable.ExecuteScalar();
             }
 
@@ -378,9 +378,9 @@ namespace GalriRo
                 string Query = "SELECT * From Win32_ComputerSystem";
                 ManagementObjectSearcher Searcher = new ManagementObjectSearcher(Query);
 
-                foreach (ManagementObject WniPART in Searcher.Get())
+                foreach (ManagementObject Win in Searcher.Get())
                 {
-                    double b = Convert.ToDouble(WniPART["TotalPhysicalMemory"]);
+                    double b = Convert.ToDouble(Win["TotalPhysicalMemory"]);
                     double kb = b / 1073741824;
                     double RAM = Math.Ceiling(kb);
                     string GB = " GB";
@@ -427,9 +427,9 @@ namespace GalriRo
 
                 string Query = "SELECT * From Win32_ComputerSystem";
                 ManagementObjectSearcher Searcher = new ManagementObjectSearcher(Query);
-                foreach (ManagementObject WniPART in Searcher.Get())
+                foreach (ManagementObject Win in Searcher.Get())
                 {
-                    double b = Convert.ToDouble(WniPART["TotalPhysicalMemory"]);
+                    double b = Convert.ToDouble(Win["TotalPhysicalMemory"]);
                     double kb = b / 1073741824;
                     double RAM = Math.Ceiling(kb);
                     string GB = " GB";
