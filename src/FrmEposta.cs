@@ -108,8 +108,7 @@ namespace GalriRo
                     return;
                 }
 
-                DialogResult cevap;
-                cevap = MessageBox.Show(txtEposta.Text + " Adresine Eposta Gönderimi Yapılacaktır, Devam Edilsin mi ?", "Eposta Gönderimini Onayla", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                DialogResult cevap = MessageBox.Show(txtEposta.Text + " Adresine Eposta Gönderimi Yapılacaktır, Devam Edilsin mi ?", "Eposta Gönderimini Onayla", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (cevap == DialogResult.Yes)
                 {
                     backgroundWorker1.RunWorkerAsync();

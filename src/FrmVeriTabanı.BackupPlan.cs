@@ -280,7 +280,6 @@ namespace GalriRo
                 fbdDataKlasoruSec.ShowDialog();
                 lblFarkliBackUpDizin.Text = fbdDataKlasoruSec.SelectedPath;
                 blnAutoBackupFarkliPc = true;
-                blnAutoBackupFarkliPc = true;
             }
             else
             {
@@ -291,7 +290,6 @@ namespace GalriRo
                 txtBackUpFolder.Text = fbdDataKlasoruSec.SelectedPath;
                 txtBackUpFolder.Enabled = true;
                 lblFarkliBackUpDizin.Text = null;
-                blnAutoBackupFarkliPc = false;
             }
         }
 
@@ -673,7 +671,6 @@ namespace GalriRo
                     MessageBox.Show("Eposta Gönderim İşlemleri Esnasında Hata Oluştu :  " + hata.Message, "Eposta Gönderme İşlemleri", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
             }
-            secim = 0;
         }
 
         private void button1_Click_3(object sender, EventArgs e)

@@ -395,18 +395,15 @@ namespace GalriRo
 
             pbStatus.Value = 0;
             // One progress step per file in the folder, whether or not it passes the filters.
-            pbStatus.Maximum = (int)Files.Length;
+            pbStatus.Maximum = Files.Length;
             pbStatus.Visible = true;
             bool logblnCntrl;
             string XFile;
-            string XFile2;
 
 
             foreach (FileInfo item in Files)
             {
                 XFile = item.Name.ToUpper();
-
-                XFile2 = item.Name.ToUpper();
 
                 logblnCntrl = true;
 
@@ -417,7 +414,7 @@ namespace GalriRo
                         // Skips an .MDF whose name without extension, upper-cased, equals the
                         // logical name (column 0) of an online RALVARO data file. Example:
                         // "RALVARO_A.MDF" is compared as "RALVARO_A".
-                        if (onlineFileRow[0].ToString().ToUpper() == XFile.Remove(XFile2.LastIndexOf(".MDF")))
+                        if (onlineFileRow[0].ToString().ToUpper() == XFile.Remove(XFile.LastIndexOf(".MDF")))
                             logblnCntrl = false;
                     }
                 }
@@ -447,7 +444,7 @@ namespace GalriRo
 
                                 if (IsOnline == true)
                                 {
-                                    LogList.Rows.Add(Path.GetFileNameWithoutExtension(item.Name).ToString(), item.FullName.ToString());
+                                    LogList.Rows.Add(Path.GetFileNameWithoutExtension(item.Name), item.FullName);
                                 }
 
                             }

@@ -657,7 +657,6 @@ namespace GalriRo
             
             
             String[] args = { strServicePath }; 
-            ServiceController[] services = ServiceController.GetServices();
             if (ServisVarmi(strServiceName)==true)
             {
                 AssemblyInstaller ServiceInstaller = new AssemblyInstaller(strServicePath, args);

@@ -381,10 +381,8 @@ namespace GalriRo
                 foreach (ManagementObject Win in Searcher.Get())
                 {
                     double b = Convert.ToDouble(Win["TotalPhysicalMemory"]);
-                    double kb = b / 1073741824;
-                    double RAM = Math.Ceiling(kb);
-                    string GB = " GB";
-                    txtRam.Text = RAM.ToString() + GB;
+                    double RAM = Math.Ceiling(b / 1073741824);
+                    txtRam.Text = RAM.ToString() + " GB";
                 }
 
                 ManagementObjectSearcher WinPart = new ManagementObjectSearcher("Select * From Win32_VideoController");
@@ -430,10 +428,8 @@ namespace GalriRo
                 foreach (ManagementObject Win in Searcher.Get())
                 {
                     double b = Convert.ToDouble(Win["TotalPhysicalMemory"]);
-                    double kb = b / 1073741824;
-                    double RAM = Math.Ceiling(kb);
-                    string GB = " GB";
-                    txtRam.Text = RAM.ToString() + GB;
+                    double RAM = Math.Ceiling(b / 1073741824);
+                    txtRam.Text = RAM.ToString() + " GB";
                 }
 
                 ManagementObjectSearcher WinPart = new ManagementObjectSearcher("Select * From Win32_VideoController");
@@ -471,7 +467,6 @@ namespace GalriRo
                 if (dr["InstanceName"] != null && dr["InstanceName"].ToString().Length > 0)
                     serverName = serverName + "\\" + dr["InstanceName"].ToString();
                 serverList.Add(serverName);
-                serverName = "";
             }
 
             Invoke((MethodInvoker)delegate

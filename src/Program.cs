@@ -19,14 +19,13 @@ namespace GalriRo
             // after a message box.
             try
             {
-				string str = null;
-		        str = System.IO.Path.GetDirectoryName(Application.ExecutablePath);
-			    if (!System.IO.Directory.Exists(str + @"\x86"))
-				     System.IO.Directory.CreateDirectory(str + @"\x86");
+				string strProgramPath = System.IO.Path.GetDirectoryName(Application.ExecutablePath);
+			    if (!System.IO.Directory.Exists(strProgramPath + @"\x86"))
+				     System.IO.Directory.CreateDirectory(strProgramPath + @"\x86");
 			    // An existing SNI.DLL is never overwritten, so whatever copy is already there
 			    // stays; the x86 folder is created first because WriteAllBytes needs it.
-			    if (!System.IO.File.Exists(str + @"\x86\SNI.DLL"))
-				     System.IO.File.WriteAllBytes(str + @"\x86\SNI.DLL", GalriRo.Properties.Resources.SNI);
+			    if (!System.IO.File.Exists(strProgramPath + @"\x86\SNI.DLL"))
+				     System.IO.File.WriteAllBytes(strProgramPath + @"\x86\SNI.DLL", GalriRo.Properties.Resources.SNI);
                
                 ServiceController[] services = ServiceController.GetServices();
 
