@@ -22,27 +22,25 @@ namespace GalriRo
         private void cbPersembe_CheckedChanged(object sender, EventArgs e)
         {
             Gunler_Check_Box_Temizle(cbPersembe);
-            BackUpSeciliGun = 4;
+            BackUpSeciliGun = (int)DayOfWeek.Thursday;
         }
 
         private void cbCuma_CheckedChanged(object sender, EventArgs e)
         {
             Gunler_Check_Box_Temizle(cbCuma);
-            BackUpSeciliGun = 5;
+            BackUpSeciliGun = (int)DayOfWeek.Friday;
         }
 
         private void cbCumartesi_CheckedChanged(object sender, EventArgs e)
         {
             Gunler_Check_Box_Temizle(cbCumartesi);
-            BackUpSeciliGun = 6;
+            BackUpSeciliGun = (int)DayOfWeek.Saturday;
         }
 
         private void cbPazar_CheckedChanged(object sender, EventArgs e)
         {
             Gunler_Check_Box_Temizle(cbPazar);
-            // This box stores 0, not 7; the stored day numbers run 0 to 6, the same range as
-            // System.DayOfWeek.
-            BackUpSeciliGun = 0;
+            BackUpSeciliGun = (int)DayOfWeek.Sunday;
         }
 
         private void btnKur_Click(object sender, EventArgs e)
@@ -578,7 +576,7 @@ namespace GalriRo
             {
                 pbSqlBrowser.Visible = true;
                 pbSqlBrowser.Style = ProgressBarStyle.Marquee;
-                backgroundWorker1.RunWorkerAsync(aryIslemler[6]);
+                backgroundWorker1.RunWorkerAsync(aryIslemler[(int)enmIslemler.SQL_BROWSE]);
             }
         }
 
@@ -589,15 +587,12 @@ namespace GalriRo
 
         private void SagKlik_Opening(object sender, CancelEventArgs e)
         {
-            // The context menu item at index 2 is visible only while AktifTabPage is 3.
+            // The e-mail item is visible only while AktifTabPage is 3.
             if (this.AktifTabPage == 3)
-            { SagKlik.Items[2].Visible = true; }
+            { EpostaGonder.Visible = true; }
             else
             {
-                if (SagKlik.Items.Count > 2)
-                {
-                    SagKlik.Items[2].Visible = false;
-                }
+                EpostaGonder.Visible = false;
             }
         }
 
@@ -675,7 +670,7 @@ namespace GalriRo
 
         private void button1_Click_3(object sender, EventArgs e)
         {
-            SagKlik.Items[2].PerformClick();
+            EpostaGonder.PerformClick();
         }
 
         private void notifyIcon1_BalloonTipClicked(object sender, EventArgs e)

@@ -319,9 +319,9 @@ namespace GalriRo
                             // The bar's maximum is the number of checked rows, not the row count.
                             pbBackUp.Maximum = backupSayac;
                             // The worker picks its job by comparing e.Argument.ToString() with
-                            // enum member names, so aryIslemler[3] must print exactly as
-                            // enmIslemler.Backup or the worker does nothing.
-                            backgroundWorker1.RunWorkerAsync(aryIslemler[3]);                           
+                            // enum member names, so the entry of aryIslemler at enmIslemler.Backup
+                            // must print exactly as that name or the worker does nothing.
+                            backgroundWorker1.RunWorkerAsync(aryIslemler[(int)enmIslemler.Backup]);                           
                         }
                     }
                     else
@@ -454,9 +454,9 @@ namespace GalriRo
                     pbRestore.Maximum = say;
                     if (sor == DialogResult.Yes)
                     {
-                        // As with backup, aryIslemler[4] must print as enmIslemler.Restore for the
-                        // restore branch to run.
-                        backgroundWorker1.RunWorkerAsync(aryIslemler[4]);
+                        // As with backup, the entry at enmIslemler.Restore must print as that name
+                        // for the restore branch to run.
+                        backgroundWorker1.RunWorkerAsync(aryIslemler[(int)enmIslemler.Restore]);
                         btnRestoreDurdur.Visible = true;
                         pbRestore.Visible = true;
                    
@@ -863,19 +863,17 @@ namespace GalriRo
         private void cbPazartesi_CheckedChanged(object sender, EventArgs e)
         {
             Gunler_Check_Box_Temizle(cbPazartesi);
-            // Days are numbered from Monday = 1. The value is set whether the box was checked or
-            // unchecked.
-            BackUpSeciliGun = 1;
+            BackUpSeciliGun = (int)DayOfWeek.Monday;
         }
         private void cbSali_CheckedChanged(object sender, EventArgs e)
         {
             Gunler_Check_Box_Temizle(cbSali);
-            BackUpSeciliGun = 2; 
+            BackUpSeciliGun = (int)DayOfWeek.Tuesday;
         }
         private void cbCarsamba_CheckedChanged(object sender, EventArgs e)
         {
             Gunler_Check_Box_Temizle(cbCarsamba);
-            BackUpSeciliGun = 3;
+            BackUpSeciliGun = (int)DayOfWeek.Wednesday;
         }
         
     }

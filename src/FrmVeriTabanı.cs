@@ -184,7 +184,7 @@ namespace GalriRo
         private CheckBox cbFarkliBlgYedekle;
         private int versionnumarası = 1003;
         private bool blnIndirilcekDosyaVarmi = false;
-        private int BackUpSeciliGun = 4;
+        private int BackUpSeciliGun = (int)DayOfWeek.Thursday;
         private GroupBox gbGunler;
         private int BackUpPlanTip = 0;
         private bool blnSqlBrowsBittimi = false;
