@@ -601,7 +601,7 @@ namespace GalriRo
             int secim = 0;
             for (int i = 0; i < dgBackUp.Rows.Count; i++)
             {
-                if (IsBoolean(dgBackUp.Rows[i].Cells["bkisaret"].Value))
+                if (IsTrue(dgBackUp.Rows[i].Cells["bkisaret"].Value))
                 {
                     secim++;
                 }
@@ -625,7 +625,7 @@ namespace GalriRo
                 {
                     for (int i = 0; i < dgBackUp.Rows.Count; i++)
                     {
-                        if (IsBoolean(dgBackUp.Rows[i].Cells["bkisaret"].Value))
+                        if (IsTrue(dgBackUp.Rows[i].Cells["bkisaret"].Value))
                         {
                             // The zip step looks for <folder>\<bkname>.BAK. With "D:\Yedek" and
                             // "RALVARO_0001_2014", it zips "D:\Yedek\RALVARO_0001_2014.BAK" into

@@ -23,7 +23,7 @@ namespace GalriRo
             int intIsaretlimi = 0;
             for (int i = 0; i < gvTopluKomut.Rows.Count; i++)
             {
-                if (IsBoolean(gvTopluKomut.Rows[i].Cells["dtTopluisaret"].Value))
+                if (IsTrue(gvTopluKomut.Rows[i].Cells["dtTopluisaret"].Value))
                 {
                     intIsaretlimi = intIsaretlimi + 1;
                 }

@@ -103,7 +103,7 @@ namespace GalriRo
 
             for (int i = 0; i < dgDetach.Rows.Count; i++)
             {
-                if (IsBoolean(dgDetach.Rows[i].Cells["dtisaret"].Value)==true)
+                if (IsTrue(dgDetach.Rows[i].Cells["dtisaret"].Value)==true)
                 {
                     // DetachCount is a field, not a local, so it must be zero on entry; both
                     // answers to the confirmation below reset it.
@@ -122,7 +122,7 @@ namespace GalriRo
                    
                     for (int i = 0; i < dgDetach.Rows.Count; i++)
                     {
-                        if (IsBoolean(dgDetach.Rows[i].Cells["dtisaret"].Value) == true)
+                        if (IsTrue(dgDetach.Rows[i].Cells["dtisaret"].Value) == true)
                         {
                             try
                             {
@@ -303,7 +303,7 @@ namespace GalriRo
                 }
                 for (int i = 0; i < dgBackUp.Rows.Count; i++)
                 {
-                    if (IsBoolean(dgBackUp.Rows[i].Cells["bkisaret"].Value)) backupSayac++;
+                    if (IsTrue(dgBackUp.Rows[i].Cells["bkisaret"].Value)) backupSayac++;
                 }
 
                 if (backupSayac > 0)
@@ -503,7 +503,7 @@ namespace GalriRo
             int say = 0;
             for (int i = 0; i < dgDrop.Rows.Count; i++)
             {
-                if (IsBoolean(dgDrop.Rows[i].Cells["ddisaret"].Value))
+                if (IsTrue(dgDrop.Rows[i].Cells["ddisaret"].Value))
                 {
                     say++;
                 }
@@ -515,7 +515,7 @@ namespace GalriRo
                 {
                     for (int i = 0; i < dgDrop.Rows.Count; i++)
                     {
-                        if (IsBoolean(dgDrop.Rows[i].Cells["ddisaret"].Value))
+                        if (IsTrue(dgDrop.Rows[i].Cells["ddisaret"].Value))
                         {
                             DropDataBase(dgDrop.Rows[i].Cells["ddname"].Value.ToString(),i);
                         }
@@ -598,7 +598,7 @@ namespace GalriRo
                     {
                         try
                         {
-                            if (IsBoolean(dgBackUp.Rows[i].Cells["bkisaret"].Value))
+                            if (IsTrue(dgBackUp.Rows[i].Cells["bkisaret"].Value))
                             {
                                 DbBackUp(dgBackUp.Rows[i].Cells["bkname"].Value.ToString(), txtBackUpFolder.Text, i, false);                        
                             }

@@ -481,7 +481,7 @@ namespace GalriRo
         }
         #endregion
         #region Boolean Tipine Dönüştürme
-        public bool IsBoolean(object x)
+        public bool IsTrue(object x)
         {
             bool isBoolean = true;
             bool Donansonuc = true;
