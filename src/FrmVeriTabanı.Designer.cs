@@ -14,8 +14,8 @@ namespace GalriRo
 		private void InitializeComponent()
 		{
 			this.components = new Container();
-			DataGridViewCellStyle dataGridViewCellStyle = new DataGridViewCellStyle();
-			ComponentResourceManager componentResourceManager = new ComponentResourceManager(typeof(FrmVeriTabanı));
+			DataGridViewCellStyle dataGridViewCellStyle1 = new DataGridViewCellStyle();
+			ComponentResourceManager resources = new ComponentResourceManager(typeof(FrmVeriTabanı));
 			DataGridViewCellStyle dataGridViewCellStyle2 = new DataGridViewCellStyle();
 			DataGridViewCellStyle dataGridViewCellStyle3 = new DataGridViewCellStyle();
 			DataGridViewCellStyle dataGridViewCellStyle4 = new DataGridViewCellStyle();
@@ -369,8 +369,8 @@ namespace GalriRo
 			this.clsStrrFullPath.Name = "clsStrrFullPath";
 			this.clsStrrFullPath.Visible = false;
 			this.ClsStrDbType.DataPropertyName = "ClsStrDbType";
-			dataGridViewCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
-			this.ClsStrDbType.DefaultCellStyle = dataGridViewCellStyle;
+			dataGridViewCellStyle1.Alignment = DataGridViewContentAlignment.MiddleCenter;
+			this.ClsStrDbType.DefaultCellStyle = dataGridViewCellStyle1;
 			this.ClsStrDbType.HeaderText = "Dosya Tipi";
 			this.ClsStrDbType.Name = "ClsStrDbType";
 			this.ClsStrDbType.Resizable = DataGridViewTriState.False;
@@ -416,12 +416,12 @@ namespace GalriRo
 			this.SagKlik.Name = "SagKlik";
 			this.SagKlik.Size = new Size(159, 82);
 			this.SagKlik.Opening += this.SagKlik_Opening;
-			this.tsTumunuSec.Image = (Image)componentResourceManager.GetObject("tsTumunuSec.Image");
+			this.tsTumunuSec.Image = (Image)resources.GetObject("tsTumunuSec.Image");
 			this.tsTumunuSec.Name = "tsTumunuSec";
 			this.tsTumunuSec.Size = new Size(158, 26);
 			this.tsTumunuSec.Text = "Hepsini İşaretle";
 			this.tsTumunuSec.Click += this.tsTumunuSec_Click;
-			this.isaretikaldir.Image = (Image)componentResourceManager.GetObject("isaretikaldir.Image");
+			this.isaretikaldir.Image = (Image)resources.GetObject("isaretikaldir.Image");
 			this.isaretikaldir.Name = "isaretikaldir";
 			this.isaretikaldir.Size = new Size(158, 26);
 			this.isaretikaldir.Text = "İşareti Kaldır";
@@ -455,7 +455,7 @@ namespace GalriRo
 			this.lblSqlBrowser.Name = "lblSqlBrowser";
 			this.lblSqlBrowser.Size = new Size(0, 13);
 			this.lblSqlBrowser.TabIndex = 18;
-			this.pictureBox1.Image = (Image)componentResourceManager.GetObject("pictureBox1.Image");
+			this.pictureBox1.Image = (Image)resources.GetObject("pictureBox1.Image");
 			this.pictureBox1.Location = new Point(242, 71);
 			this.pictureBox1.Name = "pictureBox1";
 			this.pictureBox1.Size = new Size(78, 60);
@@ -1184,7 +1184,7 @@ namespace GalriRo
 			this.cbAttachSorgu.Text = "SQL Sorgu Script Oluştur";
 			this.cbAttachSorgu.UseVisualStyleBackColor = true;
 			this.cbAttachSorgu.Visible = false;
-			this.btnKaydet.Image = (Image)componentResourceManager.GetObject("btnKaydet.Image");
+			this.btnKaydet.Image = (Image)resources.GetObject("btnKaydet.Image");
 			this.btnKaydet.Location = new Point(546, 6);
 			this.btnKaydet.Name = "btnKaydet";
 			this.btnKaydet.Size = new Size(92, 36);
@@ -1193,7 +1193,7 @@ namespace GalriRo
 			this.btnKaydet.TextImageRelation = TextImageRelation.ImageBeforeText;
 			this.btnKaydet.UseVisualStyleBackColor = true;
 			this.btnKaydet.Click += this.btnKaydet_Click;
-			this.btnSorgula.Image = (Image)componentResourceManager.GetObject("btnSorgula.Image");
+			this.btnSorgula.Image = (Image)resources.GetObject("btnSorgula.Image");
 			this.btnSorgula.Location = new Point(428, 6);
 			this.btnSorgula.Name = "btnSorgula";
 			this.btnSorgula.Size = new Size(99, 36);
@@ -1285,7 +1285,7 @@ namespace GalriRo
 			this.pictureBox4.Size = new Size(29, 19);
 			this.pictureBox4.TabIndex = 10;
 			this.pictureBox4.TabStop = false;
-			this.btnKaldır.Image = (Image)componentResourceManager.GetObject("btnKaldır.Image");
+			this.btnKaldır.Image = (Image)resources.GetObject("btnKaldır.Image");
 			this.btnKaldır.Location = new Point(383, 6);
 			this.btnKaldır.Name = "btnKaldır";
 			this.btnKaldır.Size = new Size(115, 36);
@@ -1294,7 +1294,7 @@ namespace GalriRo
 			this.btnKaldır.TextImageRelation = TextImageRelation.ImageBeforeText;
 			this.btnKaldır.UseVisualStyleBackColor = true;
 			this.btnKaldır.Click += this.btnKaldır_Click;
-			this.btnOnlineVeriTabanlariListele.Image = (Image)componentResourceManager.GetObject("btnOnlineVeriTabanlariListele.Image");
+			this.btnOnlineVeriTabanlariListele.Image = (Image)resources.GetObject("btnOnlineVeriTabanlariListele.Image");
 			this.btnOnlineVeriTabanlariListele.Location = new Point(263, 6);
 			this.btnOnlineVeriTabanlariListele.Name = "btnOnlineVeriTabanlariListele";
 			this.btnOnlineVeriTabanlariListele.Size = new Size(114, 36);
@@ -1432,7 +1432,7 @@ namespace GalriRo
 			this.btnBackUpDurdur.TextImageRelation = TextImageRelation.ImageBeforeText;
 			this.btnBackUpDurdur.UseVisualStyleBackColor = true;
 			this.btnBackUpDurdur.Click += this.btnBackUpDurdur_Click;
-			this.BtnOnlineVtGetir.Image = (Image)componentResourceManager.GetObject("BtnOnlineVtGetir.Image");
+			this.BtnOnlineVtGetir.Image = (Image)resources.GetObject("BtnOnlineVtGetir.Image");
 			this.BtnOnlineVtGetir.Location = new Point(315, 6);
 			this.BtnOnlineVtGetir.Name = "BtnOnlineVtGetir";
 			this.BtnOnlineVtGetir.Size = new Size(115, 36);
@@ -1441,7 +1441,7 @@ namespace GalriRo
 			this.BtnOnlineVtGetir.TextImageRelation = TextImageRelation.ImageBeforeText;
 			this.BtnOnlineVtGetir.UseVisualStyleBackColor = true;
 			this.BtnOnlineVtGetir.Click += this.BtnOnlineVtGetir_Click;
-			this.btnYedeklemeBaslat.Image = (Image)componentResourceManager.GetObject("btnYedeklemeBaslat.Image");
+			this.btnYedeklemeBaslat.Image = (Image)resources.GetObject("btnYedeklemeBaslat.Image");
 			this.btnYedeklemeBaslat.Location = new Point(437, 6);
 			this.btnYedeklemeBaslat.Name = "btnYedeklemeBaslat";
 			this.btnYedeklemeBaslat.Size = new Size(103, 36);
@@ -1516,7 +1516,7 @@ namespace GalriRo
 			this.txtTopluKomutDtAra.Size = new Size(132, 20);
 			this.txtTopluKomutDtAra.TabIndex = 10;
 			this.txtTopluKomutDtAra.TextChanged += this.txtTopluKomutDtAra_TextChanged;
-			this.button1.Image = (Image)componentResourceManager.GetObject("button1.Image");
+			this.button1.Image = (Image)resources.GetObject("button1.Image");
 			this.button1.Location = new Point(416, 6);
 			this.button1.Name = "button1";
 			this.button1.Size = new Size(99, 36);
@@ -2167,7 +2167,7 @@ namespace GalriRo
 			this.rbGunluk.Text = "Günlük";
 			this.rbGunluk.UseVisualStyleBackColor = true;
 			this.rbGunluk.CheckedChanged += this.rbGunluk_CheckedChanged;
-			this.ımageList1.ImageStream = (ImageListStreamer)componentResourceManager.GetObject("ımageList1.ImageStream");
+			this.ımageList1.ImageStream = (ImageListStreamer)resources.GetObject("ımageList1.ImageStream");
 			this.ımageList1.TransparentColor = Color.Transparent;
 			this.ımageList1.Images.SetKeyName(0, "26drag.png");
 			this.ımageList1.Images.SetKeyName(1, "24attachplustab.png");
@@ -2177,7 +2177,7 @@ namespace GalriRo
 			this.ımageList1.Images.SetKeyName(5, "24delete.png");
 			this.ımageList1.Images.SetKeyName(6, "24bakim.png");
 			this.ımageList1.Images.SetKeyName(7, "26plan.png");
-			this.notifyIcon1.Icon = (Icon)componentResourceManager.GetObject("notifyIcon1.Icon");
+			this.notifyIcon1.Icon = (Icon)resources.GetObject("notifyIcon1.Icon");
 			this.notifyIcon1.Text = "RALVARO VT YÖNETİCİSİ";
 			this.notifyIcon1.Visible = true;
 			this.notifyIcon1.BalloonTipClicked += this.notifyIcon1_BalloonTipClicked;
@@ -2195,7 +2195,7 @@ namespace GalriRo
 			base.Controls.Add(this.statusStrip1);
 			base.Controls.Add(this.tabSecenekler);
 			base.FormBorderStyle = FormBorderStyle.FixedSingle;
-			base.Icon = (Icon)componentResourceManager.GetObject("$this.Icon");
+			base.Icon = (Icon)resources.GetObject("$this.Icon");
 			base.MaximizeBox = false;
 			base.Name = "FrmVeriTabanı";
 			base.StartPosition = FormStartPosition.CenterScreen;
